@@ -18,8 +18,8 @@ public class FirebaseManager : MonoBehaviour
 
     public static FirebaseManager instance;
 
-    Text text_updateNote;
-    GameObject panelUpdateDialog;
+    public Text text_updateNote;
+    public GameObject panelUpdateDialog;
     Button closeButton;
     Button updateButton;
 

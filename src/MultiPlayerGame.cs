@@ -141,9 +141,9 @@ public class MultiPlayerGame : MonoBehaviour
                           .transform.GetChild(1).transform.GetChild(1).GetChild(0).gameObject.GetComponent<RawImage>().color = new Color32(255, 255, 255, 255);
         if (loginType == "Facebook")
         {
-            string url = "https://graph.facebook.com/" + GraphUtil.GetPictureQuery(userID, 128, 128);
+            string url = "https://graph.facebook.com/" + UserManager.instance.GetPictureQuery(userID, 128, 128);
             Debug.Log("URL " + url);
-            GraphUtil.LoadImgFromURL(url, (pictureTexture) =>
+            StartCoroutine(UserManager.instance.LoadImgEnumerator(url, (pictureTexture) =>
             {
                 if (pictureTexture != null)
                 {
@@ -156,7 +156,7 @@ public class MultiPlayerGame : MonoBehaviour
                    .transform.GetChild(1).transform.GetChild(1).GetChild(0).gameObject.GetComponent<RawImage>().texture = MainScreenScripts.instanse.MainScreenPanel.transform.GetChild(6).GetComponent<RawImage>().texture;
                 }
             }
-                 );
+                 ));
         }
         else
         {

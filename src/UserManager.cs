@@ -178,7 +178,7 @@ public class UserManager : MonoBehaviour {
         return query;
     }
 
-    IEnumerator LoadImgEnumerator(string imgURL, Action<Texture> callback)
+    public IEnumerator LoadImgEnumerator(string imgURL, Action<Texture> callback)
     {
         var www = new WWW(imgURL);
 

@@ -1,0 +1,72 @@
+// Test helper: a new start of the app through the scene the start builds, with its own PlayerPrefs
+// file, and simulated time stepped frame by frame.
+using System;
+using System.IO;
+using System.Linq;
+using System.Reflection;
+using UnityEngine;
+using UnityEngine.UI;
+using Xunit;
+
+[assembly: CollectionBehavior(DisableTestParallelization = true)]
+
+public static class Game
+{
+    public static void Start(bool keepPrefs = false)
+    {
+        string prefs = Path.Combine(Path.GetTempPath(), "cardgame-test-prefs.json");
+        Environment.SetEnvironmentVariable("CARDGAME_PREFS", prefs);
+        if (!keepPrefs) File.Delete(prefs);
+        PlayerPrefs.Reload();
+        UnityEngine.Debug.Echo = false;
+        Engine.Reset();
+        // A new process starts the scripts' static fields afresh.
+        foreach (Type t in typeof(CallBreakManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null || t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any()))
+        {
+            if (t == typeof(AbbrevationUtility)) continue;
+            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
+            t.TypeInitializer?.Invoke(null, null);
+        }
+        UnityEngine.Random.InitState(7);
+        Scene0.Register();
+        Engine.LoadSceneNow(0);
+        Engine.Step(0.02f);
+    }
+
+    public static void Wait(float seconds) => Engine.Advance(seconds);
+
+    public static void WaitFor(Func<bool> condition, float seconds = 30)
+    {
+        for (float t = 0; t < seconds && !condition(); t += 0.05f) Engine.Step(0.05f);
+        Assert.True(condition(), "timed out");
+    }
+
+    public static string Click(string path)
+    {
+        string reply = Host.Click(path);
+        Assert.StartsWith("clicked", reply);
+        return reply;
+    }
+
+    public static GameObject Find(string path) => Host.Find(path);
+    public static string TextOf(string path) => Find(path).GetComponent<Text>().text;
+
+    /// <summary>Plays the person's part of an offline game until the winner board: bids with OK, then
+    /// clicks the hand's cards in order until one is taken.</summary>
+    public static void PlayOfflineUntilWinnerBoard()
+    {
+        for (int frame = 0; frame < 40000 && Find("WinnerPanel") == null; frame++)
+        {
+            Engine.Step(0.05f);
+            if (Find("UserBidPanel/OK") != null) Click("UserBidPanel/OK");
+            if (CallBreakManager.turnIndex == 0 && CallBreakManager.isBidComplete && !CardBehaviour.oneClick)
+                foreach (GameObject card in CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().playerCard.ToList())
+                {
+                    if (card.activeInHierarchy && card.GetComponent<BoxCollider2D>().enabled) Host.Click("Deck/" + card.name);
+                    if (CardBehaviour.oneClick) break;
+                }
+        }
+        Assert.NotNull(Find("WinnerPanel"));
+    }
+}
