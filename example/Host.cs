@@ -106,7 +106,8 @@ public static class Host
             CardBehaviour card = g.GetComponent<CardBehaviour>();
             if (label != null && label.text.Length > 0) text.AppendLine(PathOf(g) + " \"" + label.text + "\"");
             else if (button != null) text.AppendLine(PathOf(g) + (button.interactable ? " [button]" : " [button, disabled]"));
-            else if (card != null) text.AppendLine(PathOf(g) + (g.GetComponent<BoxCollider2D>().enabled ? " [card, playable]" : " [card]"));
+            else if (card != null && !g.GetComponent<BoxCollider2D>().enabled) text.AppendLine(PathOf(g) + " [card]");
+            else if (card != null) text.AppendLine(PathOf(g) + (g.GetComponent<SpriteRenderer>().color == Color.white ? " [card, playable]" : " [card, dimmed]"));
         }
         return text.ToString().TrimEnd();
     }
