@@ -81,7 +81,7 @@ public class UserManager : MonoBehaviour {
        
         // FB.API is asynchronous, so this returns the texture cached so far. Until
         // HandlUserDpResult runs, that may be null or an older picture.
-        if(PlayerPrefs.GetInt("fbookLogin")==1)
+        if(PlayerPrefs.GetInt("isLoginWith")==MultiPlayerManager.FB_LOGIN)
         {
             FB.API(GetPictureQuery("me", 128, 128), HttpMethod.GET, HandlUserDpResult);
         }
@@ -374,6 +374,7 @@ public class UserManager : MonoBehaviour {
                     string FBid = ((Dictionary<string, object>)dict)["id"].ToString();
                     jsonFriendslist.Add("friend_user_id", FBid);
                 }
+                MultiPlayerManager.instance.requestFBFriendList(jsonFriendslist.ToString());
                 
             });
         }
