@@ -15,7 +15,12 @@ public static class Game
 {
     public static void Start(bool keepPrefs = false)
     {
-        if (Environment.GetEnvironmentVariable("CARDGAME_SETTINGS") == null) online = false;
+        if (Environment.GetEnvironmentVariable("CARDGAME_SETTINGS") == null)
+        {
+            online = false;
+            Settings(string.Empty);
+        }
+        lock (UnityEngine.Debug.Lines) UnityEngine.Debug.Lines.Clear();
         string prefs = Path.Combine(Path.GetTempPath(), "cardgame-test-prefs.json");
         Environment.SetEnvironmentVariable("CARDGAME_PREFS", prefs);
         if (!keepPrefs) File.Delete(prefs);
@@ -37,27 +42,36 @@ public static class Game
     }
 
     /// <summary>Starts the game server stand-in on a free loopback port and points Remote Config's server_url at it.</summary>
-    public static WebApplication StartServer(double turnSeconds = 20, string facebookUser = "null", string androidVersion = "1.0")
+    public static WebApplication StartServer(double turnSeconds = 20, string facebookUser = "null", string androidVersion = "1.0", double waitSeconds = 0.2)
     {
-        WebApplication server = Program.Start(new Options { Port = 0, TurnSeconds = turnSeconds, WaitSeconds = 0.2, BotSeconds = 0.01, PauseSeconds = 0.05 });
-        string url = server.Urls.First().Replace("http", "ws") + "/";
+        WebApplication server = Program.Start(new Options { Port = 0, TurnSeconds = turnSeconds, WaitSeconds = waitSeconds, BotSeconds = 0.01, PauseSeconds = 0.05 });
+        Url = server.Urls.First().Replace("http", "ws") + "/";
+        Settings(Url, facebookUser, androidVersion);
+        online = true;
+        return server;
+    }
+
+    public static string Url;
+
+    static void Settings(string url, string facebookUser = "null", string androidVersion = "1.0")
+    {
         string settings = Path.Combine(Path.GetTempPath(), "cardgame-test-settings.json");
         File.WriteAllText(settings, "{\"remote_config\":{\"server_url\":\"" + url + "\",\"android_version\":\"" + androidVersion + "\",\"android_note\":\"Bug fixes\","
             + "\"android_admob_fullscreen_ad_id\":\"between-rounds\",\"android_admob_reward_ad_id\":\"coins\"},\"facebook_user\":" + facebookUser
             + ",\"store_prices\":{\"coins_pack_1\":\"$0.99\",\"coins_pack_2\":\"$4.99\",\"coins_pack_3\":\"$9.99\"}}");
         Environment.SetEnvironmentVariable("CARDGAME_SETTINGS", settings);
-        online = true;
-        return server;
     }
 
     static bool online;
 
     public static void Wait(float seconds) => Engine.Advance(seconds);
 
-    /// <summary>Steps simulated time until the condition holds; with a server, each frame also gives it real time.</summary>
+    /// <summary>Steps simulated time until the condition holds; with a server, each frame also gives it real
+    /// time, and the limit is in real seconds.</summary>
     public static void WaitFor(Func<bool> condition, float seconds = 30)
     {
-        for (float t = 0; t < seconds && !condition(); t += 0.05f)
+        var clock = System.Diagnostics.Stopwatch.StartNew();
+        for (float t = 0; (online ? clock.Elapsed.TotalSeconds : t) < seconds && !condition(); t += 0.05f)
         {
             Engine.Step(0.05f);
             if (online) System.Threading.Thread.Sleep(2);
