@@ -106,8 +106,13 @@ public static class Host
             CardBehaviour card = g.GetComponent<CardBehaviour>();
             if (label != null && label.text.Length > 0) text.AppendLine(PathOf(g) + " \"" + label.text + "\"");
             else if (button != null) text.AppendLine(PathOf(g) + (button.interactable ? " [button]" : " [button, disabled]"));
-            else if (card != null && !g.GetComponent<BoxCollider2D>().enabled) text.AppendLine(PathOf(g) + " [card]");
-            else if (card != null) text.AppendLine(PathOf(g) + (g.GetComponent<SpriteRenderer>().color == Color.white ? " [card, playable]" : " [card, dimmed]"));
+            else if (card != null)
+            {
+                // The hand lies along the bottom of the screen; the rest are on the table.
+                string state = g.transform.position.y > -3 ? "table" : !g.GetComponent<BoxCollider2D>().enabled ? "hand"
+                    : g.GetComponent<SpriteRenderer>().color == Color.white ? "hand, playable" : "hand, dimmed";
+                text.AppendLine(PathOf(g) + " [card, " + state + "]");
+            }
         }
         return text.ToString().TrimEnd();
     }

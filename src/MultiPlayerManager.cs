@@ -338,9 +338,9 @@ public class MultiPlayerManager : MonoBehaviour
         game.timeLeft = Num(m["time_left"]);
         game.isShowTimer = true;
         CallBreakManager.instanse.currentPlayers[seat].transform.GetChild(0).GetChild(1).GetChild(2).GetChild(0).gameObject.SetActive(true);
+        MainScreenScripts.instanse.yourTurnPanel.SetActive(seat == 0);
         if (seat != 0)
             return;
-        MainScreenScripts.instanse.yourTurnPanel.SetActive(true);
         if (isForBid)
         {
             game.chooseForBid();

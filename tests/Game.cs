@@ -36,6 +36,8 @@ public static class Game
             t.TypeInitializer?.Invoke(null, null);
         }
         UnityEngine.Random.InitState(7);
+        // The ads stand-in's one rewarded video outlives a test; a new start has none loaded.
+        GoogleMobileAds.Api.RewardBasedVideoAd.Instance.LoadAd(new GoogleMobileAds.Api.AdRequest(), null);
         Scene0.Register();
         Engine.LoadSceneNow(0);
         Engine.Step(0.02f);

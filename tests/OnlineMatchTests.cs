@@ -54,6 +54,7 @@ public class OnlineMatchTests : IDisposable
         Assert.Equal("(Me)" + MultiPlayerManager.userName, Game.TextOf("ScorePanel/Row0/Name"));
         PlayUntil(() => Game.Find("WinnerPanel") != null);
         Assert.Empty(Engine.Errors);
+        Assert.Equal(4, UnityEngine.Debug.Lines.Count(l => l == "Interstitial ad shown: between-rounds"));
         int rank = MultiPlayerManager.instance.winningScoreList.FindIndex(w => w.peerID == MultiPlayerManager.PEER_ID.ToString());
         Game.WaitFor(() => MultiPlayerManager.instance.totalGamePlay == 1);
         Assert.Equal(5500 + new[] { 1000, 0, -500, -500 }[rank], MultiPlayerManager.instance.userCoin);
