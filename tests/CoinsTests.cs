@@ -1,39 +1,17 @@
 using System;
 using System.Linq;
 using GoogleMobileAds.Api;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.Purchasing;
 using UnityEngine.UI;
 using Xunit;
 
-public class CoinsTests : IDisposable
+public class CoinsTests : ServerTest
 {
-    WebApplication server;
-    RawPlayer friend;
-    public void Dispose()
-    {
-        friend?.Dispose();
-        server?.StopAsync(new System.Threading.CancellationTokenSource(200).Token).Wait();
-        Environment.SetEnvironmentVariable("CARDGAME_SETTINGS", null);
-        RewardBasedVideoAd.ClosedEarly = false;
-    }
-
-    void Guest()
-    {
-        server = Game.StartServer();
-        Game.Start();
-        Game.WaitFor(() => MultiPlayerManager.instance.isServerConnected);
-        Game.Click("LoginPanel/Guest");
-        Game.WaitFor(() => Game.Find("DailyBonusPanel/OK") != null);
-        Game.Click("DailyBonusPanel/OK");
-        Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 5500);
-    }
-
     [Fact]
     public void TheShopListsTheServersPacksTheStoreRefusesPaymentAndAPaidPurchaseCreditsItsCoins()
     {
-        Guest();
+        SignedInAsGuest();
         Game.Click("MainScreen/BuyCoins");
         Assert.Equal(new[] { "$0.99", "$4.99", "$9.99" }, Enumerable.Range(0, 3).Select(i => Game.TextOf("HorizontalView/Content/" + i + "/Button/Text")));
         Assert.Equal("6,000 coins", Game.TextOf("HorizontalView/Content/1/Text"));
@@ -56,7 +34,7 @@ public class CoinsTests : IDisposable
     [Fact]
     public void AReplayedReceiptOrAnUnknownProductGetsNoCoins()
     {
-        Guest();
+        SignedInAsGuest();
         Assert.Equal(1, InAppManager.instance.BoughtCoin("no_such_pack"));
         Game.Click("MainScreen/BuyCoins");
         Game.Click("HorizontalView/Content/0");
@@ -74,7 +52,7 @@ public class CoinsTests : IDisposable
     [Fact]
     public void AWatchedVideoGivesTheRewardAndOneClosedEarlyGivesNothing()
     {
-        Guest();
+        SignedInAsGuest();
         Game.Click("MainScreen/BuyCoins");
         Assert.Equal("Watch video", Game.TextOf("PurchaseCoinPanel/PlayVideoButton/Image/Text"));
         Game.Click("PurchaseCoinPanel/PlayVideoButton");
@@ -104,8 +82,8 @@ public class CoinsTests : IDisposable
     public void FacebookFriendsShowWithTheirCoinsAndOnlineState()
     {
         server = Game.StartServer(facebookUser: "{\"id\":\"1001\",\"name\":\"Ann Example\",\"email\":\"ann@example.com\",\"friends\":[{\"id\":\"1002\",\"name\":\"Ben Example\"},{\"id\":\"1003\",\"name\":\"Cy Unknown\"}]}");
-        friend = new RawPlayer(Game.Url);
-        friend.Send("{\"event\":\"addFacebookUser\",\"fb_id\":\"1002\",\"name\":\"Ben Example\",\"email\":\"\"}");
+        other = new RawPlayer(Game.Url);
+        other.Send("{\"event\":\"addFacebookUser\",\"fb_id\":\"1002\",\"name\":\"Ben Example\",\"email\":\"\"}");
         Game.Start();
         Game.WaitFor(() => MultiPlayerManager.instance.isServerConnected);
         Game.Click("LoginPanel/Facebook");

@@ -1,31 +1,12 @@
 using System;
 using System.Linq;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class OnlineMatchTests : IDisposable
+public class OnlineMatchTests : ServerTest
 {
-    WebApplication server;
-    public void Dispose()
-    {
-        server?.StopAsync(new System.Threading.CancellationTokenSource(200).Token).Wait();
-        Environment.SetEnvironmentVariable("CARDGAME_SETTINGS", null);
-    }
-
     static PlayerBehaviour Me => CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>();
-
-    void SignedIn(double turnSeconds = 20)
-    {
-        server = Game.StartServer(turnSeconds);
-        Game.Start();
-        Game.WaitFor(() => MultiPlayerManager.instance.isServerConnected);
-        Game.Click("LoginPanel/Guest");
-        Game.WaitFor(() => Game.Find("DailyBonusPanel/OK") != null);
-        Game.Click("DailyBonusPanel/OK");
-        Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 5500);
-    }
 
     /// <summary>Plays the person's part online: bids 2 and plays the first card the game lights.</summary>
     static void PlayUntil(Func<bool> done)
@@ -46,7 +27,7 @@ public class OnlineMatchTests : IDisposable
     [Fact]
     public void AMatchDealsBidsPlaysScoresAndEndsWithTheWinnersCoins()
     {
-        SignedIn();
+        SignedInAsGuest();
         Game.Click("MainScreen/Online");
         Game.WaitFor(() => MultiPlayerManager.instance.roomPlayers.Count == 4);
         Assert.Equal("Bot 1", Game.TextOf("Player_1/Profile_Pannel/Canvas/Name"));

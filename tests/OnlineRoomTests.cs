@@ -1,33 +1,17 @@
 using System;
 using System.Linq;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class OnlineRoomTests : IDisposable
+public class OnlineRoomTests : ServerTest
 {
-    WebApplication server;
-    RawPlayer other;
-    public void Dispose()
-    {
-        other?.Dispose();
-        server?.StopAsync(new System.Threading.CancellationTokenSource(200).Token).Wait();
-        Environment.SetEnvironmentVariable("CARDGAME_SETTINGS", null);
-    }
-
     static PlayerBehaviour Seat(int i) => CallBreakManager.instanse.currentPlayers[i].GetComponent<PlayerBehaviour>();
 
     /// <summary>Signed in and seated; with another person the room waits for them, then bots fill it and it deals.</summary>
     void Seated(double turnSeconds = 20, bool withOther = false)
     {
-        server = Game.StartServer(turnSeconds, waitSeconds: withOther ? 1.5 : 0.2);
-        Game.Start();
-        Game.WaitFor(() => MultiPlayerManager.instance.isServerConnected);
-        Game.Click("LoginPanel/Guest");
-        Game.WaitFor(() => Game.Find("DailyBonusPanel/OK") != null);
-        Game.Click("DailyBonusPanel/OK");
-        Game.WaitFor(() => Game.Find("DailyBonusPanel") == null);
+        SignedInAsGuest(turnSeconds, withOther ? 1.5 : 0.2);
         Game.Click("MainScreen/Online");
         if (withOther)
         {

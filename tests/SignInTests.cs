@@ -1,21 +1,12 @@
 using System;
 using System.Linq;
 using Firebase.Messaging;
-using Microsoft.AspNetCore.Builder;
 using UnityEngine;
 using UnityEngine.UI;
 using Xunit;
 
-public class SignInTests : IDisposable
+public class SignInTests : ServerTest
 {
-    WebApplication server;
-    public void Dispose()
-    {
-        server?.StopAsync(new System.Threading.CancellationTokenSource(200).Token).Wait();
-        Environment.SetEnvironmentVariable("CARDGAME_SETTINGS", null);
-        NPBinding.NetworkConnectivity.IsConnected = true;
-    }
-
     void Connected(string facebookUser = "null", string androidVersion = "1.0", bool keepPrefs = false)
     {
         server ??= Game.StartServer(facebookUser: facebookUser, androidVersion: androidVersion);
