@@ -28,8 +28,6 @@ namespace SimpleJSON
     {
         public string Value;
         public JSONNode(string value = null) { Value = value; }
-        public virtual JSONNode this[string key] => null;
-        public virtual JSONNode this[int index] => null;
         public static implicit operator JSONNode(string value) => new JSONNode(value);
         public override string ToString() => JsonSerializer.Serialize(Value);
 
@@ -60,8 +58,6 @@ namespace SimpleJSON
     public class JSONArray : JSONNode
     {
         readonly List<JSONNode> items = new List<JSONNode>();
-        public int Count => items.Count;
-        public override JSONNode this[int index] => items[index];
         /// <summary>An array keeps no keys: the item is appended, as in SimpleJSON.</summary>
         public void Add(string key, JSONNode item) => items.Add(item);
         public void Add(JSONNode item) => items.Add(item);
@@ -71,7 +67,6 @@ namespace SimpleJSON
     public class JSONObject : JSONNode
     {
         internal readonly Dictionary<string, JSONNode> items = new Dictionary<string, JSONNode>();
-        public override JSONNode this[string key] => items.TryGetValue(key, out JSONNode n) ? n : null;
         public override string ToString() => "{" + string.Join(",", items.Select(p => JsonSerializer.Serialize(p.Key) + ":" + p.Value)) + "}";
     }
 }

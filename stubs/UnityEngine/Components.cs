@@ -26,11 +26,11 @@ namespace UnityEngine
         public Sprite(string name) { this.name = name; }
     }
 
+    /// <summary>There is no sound here: playing and stopping do nothing.</summary>
     public class AudioSource : Behaviour
     {
-        public bool isPlaying;
-        public void Play() => isPlaying = true;
-        public void Stop() => isPlaying = false;
+        public void Play() { }
+        public void Stop() { }
     }
 
     public class SpriteRenderer : Component
@@ -164,7 +164,6 @@ namespace UnityEngine.Events
     {
         readonly List<UnityAction> listeners = new List<UnityAction>();
         public void AddListener(UnityAction call) => listeners.Add(call);
-        public void RemoveAllListeners() => listeners.Clear();
         public void Invoke() { foreach (UnityAction call in listeners.ToList()) call(); }
     }
 }

@@ -40,7 +40,7 @@ namespace UnityEngine
             if (g != null) g.transform.root.gameObject.keep = true;
         }
 
-        public static Object Instantiate(Object original) => original is Component c ? Engine.Clone(c.gameObject).GetComponent(c.GetType()) : Engine.Clone((GameObject)original);
+        public static Object Instantiate(Object original) => Engine.Clone((GameObject)original);
         public static T Instantiate<T>(T original) where T : Object => (T)Instantiate((Object)original);
     }
 
@@ -51,7 +51,6 @@ namespace UnityEngine
         public string tag = "Untagged";
         public Transform transform { get; }
 
-        public GameObject() : this("New Game Object") { }
         public GameObject(string name)
         {
             this.name = name;
@@ -101,7 +100,6 @@ namespace UnityEngine
         public GameObject gameObject => owner;
         public Transform transform => owner.transform;
         public override string name { get => owner.name; set => owner.name = value; }
-        public string tag { get => owner.tag; set => owner.tag = value; }
         public T GetComponent<T>() => owner.GetComponent<T>();
         public Component GetComponent(Type type) => owner.GetComponent(type);
     }
@@ -124,7 +122,6 @@ namespace UnityEngine
             get => parentTransform == null ? localPosition : parentTransform.position + localPosition;
             set => localPosition = parentTransform == null ? value : value - parentTransform.position;
         }
-        public Vector3 eulerAngles { get => localEulerAngles; set => localEulerAngles = value; }
         public void Rotate(Vector3 euler) => localEulerAngles += euler;
 
         public void SetParent(Transform newParent) => SetParent(newParent, true);

@@ -20,7 +20,6 @@ namespace UnityEngine
         public float x, y, z;
         public Vector3(float x, float y, float z = 0) { this.x = x; this.y = y; this.z = z; }
         public static Vector3 one => new Vector3(1, 1, 1);
-        public static Vector3 zero => new Vector3(0, 0, 0);
         public static Vector3 operator +(Vector3 a, Vector3 b) => new Vector3(a.x + b.x, a.y + b.y, a.z + b.z);
         public static Vector3 operator -(Vector3 a, Vector3 b) => new Vector3(a.x - b.x, a.y - b.y, a.z - b.z);
         public override string ToString() => $"({x:0.00}, {y:0.00}, {z:0.00})";
@@ -31,7 +30,6 @@ namespace UnityEngine
         public float r, g, b, a;
         public Color(float r, float g, float b, float a = 1) { this.r = r; this.g = g; this.b = b; this.a = a; }
         public static Color white => new Color(1, 1, 1);
-        public static Color black => new Color(0, 0, 0);
         public static Color red => new Color(1, 0, 0);
         public static Color green => new Color(0, 1, 0);
         public static bool operator ==(Color x, Color y) => x.r == y.r && x.g == y.g && x.b == y.b && x.a == y.a;
@@ -59,7 +57,6 @@ namespace UnityEngine
         public static void InitState(int seed) => generator = new System.Random(seed);
         /// <summary>Integer range: max is exclusive, as in Unity.</summary>
         public static int Range(int min, int max) => max <= min ? min : generator.Next(min, max);
-        public static float Range(float min, float max) => min + (float)generator.NextDouble() * (max - min);
     }
 
     public static class Time
