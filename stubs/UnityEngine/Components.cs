@@ -6,9 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
-using System.Net.Http;
 using System.Text.Json;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -116,33 +114,18 @@ namespace UnityEngine
         }
     }
 
-    /// <summary>Fetches a URL in the background; a Facebook picture address is answered by the Facebook stand-in.</summary>
+    /// <summary>The game loads only Facebook pictures by URL; the Facebook stand-in answers them. There is no other network here.</summary>
     public class WWW
     {
-        public bool isDone;
+        public bool isDone = true;
         public string error;
         public Texture2D texture;
 
         public WWW(string url)
         {
-            if (url.StartsWith("https://graph.facebook.com/"))
-            {
-                texture = Facebook.Unity.FB.Picture(url.Substring("https://graph.facebook.com".Length));
-                error = texture == null ? "404 Not Found" : null;
-                isDone = true;
-                return;
-            }
-            Task.Run(async () =>
-            {
-                try
-                {
-                    using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(5) };
-                    await client.GetByteArrayAsync(url);
-                    texture = new Texture2D(128, 128);
-                }
-                catch (Exception e) { error = e.Message; }
-                isDone = true;
-            });
+            const string graph = "https://graph.facebook.com";
+            texture = url.StartsWith(graph) ? Facebook.Unity.FB.Picture(url.Substring(graph.Length)) : null;
+            error = texture == null ? "404 Not Found" : null;
         }
     }
 }
