@@ -23,8 +23,6 @@ public static class Host
             while ((line = Console.ReadLine()) != null) input.Add(line);
             input.Add("quit");
         }) { IsBackground = true }.Start();
-        var clock = Stopwatch.StartNew();
-        double last = 0;
         while (!Engine.QuitRequested)
         {
             while (input.TryTake(out string line))
@@ -33,11 +31,22 @@ public static class Host
                 if (reply == null) return;
                 Console.WriteLine(reply);
             }
-            double now = clock.Elapsed.TotalSeconds;
-            Engine.Step((float)(now - last));
-            last = now;
+            Frame();
             Thread.Sleep(20);
         }
+    }
+
+    static readonly Stopwatch clock = Stopwatch.StartNew();
+    static double last;
+    static bool paused;
+
+    /// <summary>Runs a frame for the real time since the last one. A paused app runs none, and the time
+    /// away counts in no frame.</summary>
+    public static void Frame()
+    {
+        double now = clock.Elapsed.TotalSeconds;
+        if (!paused) Engine.Step((float)(now - last));
+        last = now;
     }
 
     /// <summary>Does one typed command and answers what it did; null for quit.</summary>
@@ -49,10 +58,12 @@ public static class Host
             case "click": return words.Length < 2 ? "click what?" : Click(words[1]);
             case "show": return Show();
             case "pause":
+                paused = true;
                 Engine.Broadcast("OnApplicationFocus", false);
                 Engine.Broadcast("OnApplicationPause", true);
                 return "paused";
             case "resume":
+                paused = false;
                 Engine.Broadcast("OnApplicationFocus", true);
                 Engine.Broadcast("OnApplicationPause", false);
                 return "resumed";

@@ -90,7 +90,7 @@ public static class Scene0
 
         GameObject hud = Obj("GameHud", canvas);
         ui.backButton = Btn("Back", hud.transform, ui.BackGame, "Back").gameObject;
-        ui.scoreButton = main.scoreButton = Btn("Score", hud.transform, ui.clickScoreButton, "Score", false).gameObject;
+        ui.scoreButton = main.scoreButton = Btn("Score", hud.transform, ui.clickScoreButton, "Score").gameObject;
         main.tableInfoButton = Btn("TableInfo", hud.transform, main.showTableInfo, "Table info").gameObject;
         ui.gameRound = Label("Round", hud.transform, "Round 1/5");
         main.yourTurnPanel = Label("YourTurn", hud.transform, "Your turn", false).gameObject;

@@ -93,6 +93,12 @@ public class MultiPlayerManager : MonoBehaviour
         }
     }
 
+    // The app's end drops the connection, as quitting does.
+    void OnDestroy()
+    {
+        socket?.Abort();
+    }
+
     public void CreateSocketConnection()
     {
         isInternetConnected = NPBinding.NetworkConnectivity.IsConnected;
@@ -364,6 +370,7 @@ public class MultiPlayerManager : MonoBehaviour
         UIManager.instance.gameRound.text = "Round " + GAMEROUND + "/5";
         MainScreenScripts.instanse.waitingText.gameObject.SetActive(false);
         cardsArray = ReadCards(m["cards"]);
+        MultiPlayerGame.totalCards = cardsArray.Count;
         game.reAssigneCard();
         foreach (JsonData played in m["table"])
         {

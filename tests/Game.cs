@@ -1,6 +1,7 @@
 // Test helper: a new start of the app through the scene the start builds, with its own PlayerPrefs
 // file, and simulated time stepped frame by frame.
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Reflection;
@@ -13,6 +14,8 @@ using Xunit;
 
 public static class Game
 {
+    static Dictionary<FieldInfo, object> initialStatics;
+
     public static void Start(bool keepPrefs = false)
     {
         if (Environment.GetEnvironmentVariable("CARDGAME_SETTINGS") == null)
@@ -27,14 +30,11 @@ public static class Game
         PlayerPrefs.Reload();
         UnityEngine.Debug.Echo = false;
         Engine.Reset();
-        // A new process starts the scripts' static fields afresh.
-        foreach (Type t in typeof(CallBreakManager).Assembly.GetTypes().Where(t => t.TypeInitializer != null || t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Any()))
-        {
-            if (t == typeof(AbbrevationUtility)) continue;
-            foreach (FieldInfo f in t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
-                f.SetValue(null, f.FieldType.IsValueType ? Activator.CreateInstance(f.FieldType) : null);
-            t.TypeInitializer?.Invoke(null, null);
-        }
+        // A new process starts the scripts' static fields afresh, with the values they had before any game code ran.
+        initialStatics ??= typeof(CallBreakManager).Assembly.GetTypes()
+            .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
+            .ToDictionary(f => f, f => f.GetValue(null));
+        foreach (KeyValuePair<FieldInfo, object> field in initialStatics) field.Key.SetValue(null, field.Value);
         UnityEngine.Random.InitState(7);
         // The ads stand-in's one rewarded video outlives a test; a new start has none loaded.
         GoogleMobileAds.Api.RewardBasedVideoAd.Instance.LoadAd(new GoogleMobileAds.Api.AdRequest(), null);

@@ -89,7 +89,7 @@ public class OnlineRoomTests : ServerTest
     }
 
     [Fact]
-    public void ARestartedAppRejoinsTheRunningMatchWithItsHandAndTable()
+    public void ARestartedAppRejoinsTheRunningMatchWithItsHandAndTableAndPlaysOnToTheWinners()
     {
         Seated();
         OurPlayTurn();
@@ -105,19 +105,20 @@ public class OnlineRoomTests : ServerTest
         Assert.Equal(hand, Seat(0).playerCard.Select(c => c.name).OrderBy(n => n).ToArray());
         Assert.Equal(table, MultiPlayerGame.instance.cardsOnTableList.Select(c => c.name).ToArray());
         Assert.All(MultiPlayerGame.instance.cardsOnTableList, c => Assert.True(c.activeInHierarchy));
-        OurPlayTurn();
+        PlayUntil(() => Game.Find("WinnerPanel") != null);
         Assert.Empty(Engine.Errors);
     }
 
     [Fact]
-    public void TimeAwayFromTheAppComesOffTheTurnTimer()
+    public void TimeAwayFromTheAppComesOffTheTurnTimerOnce()
     {
         Seated();
         OurPlayTurn();
         float before = MultiPlayerGame.instance.timeLeft;
         Host.Command("pause");
-        System.Threading.Thread.Sleep(2100);
+        for (var away = System.Diagnostics.Stopwatch.StartNew(); away.Elapsed.TotalSeconds < 2.1; System.Threading.Thread.Sleep(20)) Host.Frame();
         Host.Command("resume");
+        Host.Frame();
         Assert.InRange(MultiPlayerGame.instance.timeLeft, before - 3, before - 2);
     }
 

@@ -407,8 +407,7 @@ public class GameServer
         }
         room.Seats[client.Seat].Client = null;
         client.Room = null;
-        // A running room plays on for a seat whose player is away; with nobody left it closes.
-        if (!room.Humans.Any()) Close(room);
+        // A running room plays on for a seat whose player is away, until it finishes, so that the player can join it again.
     }
 
     void Tick(DateTime now)
