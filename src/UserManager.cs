@@ -52,6 +52,9 @@ public class UserManager : MonoBehaviour {
     #region BASIC SDK
 
     private void Start () {
+        // A Facebook user of an earlier start: the SDK finds the session again.
+        if (PlayerPrefs.GetInt("isLoginWith") == MultiPlayerManager.FB_LOGIN)
+            InitializeAlreadyLoginUser();
 	}
 
    

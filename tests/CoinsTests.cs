@@ -79,7 +79,7 @@ public class CoinsTests : ServerTest
     }
 
     [Fact]
-    public void FacebookFriendsShowWithTheirCoinsAndOnlineState()
+    public void FacebookFriendsShowWithTheirCoinsAndOnlineStateAlsoAfterARestart()
     {
         server = Game.StartServer(facebookUser: "{\"id\":\"1001\",\"name\":\"Ann Example\",\"email\":\"ann@example.com\",\"friends\":[{\"id\":\"1002\",\"name\":\"Ben Example\"},{\"id\":\"1003\",\"name\":\"Cy Unknown\"}]}");
         other = new RawPlayer(Game.Url);
@@ -98,5 +98,10 @@ public class CoinsTests : ServerTest
         Assert.Contains("fbUrl https://graph.facebook.com/1002/picture?g&width=128&height=128", UnityEngine.Debug.Lines);
         Game.Click("PlayWithFriends/CloseButton");
         Assert.Null(Game.Find("PlayWithFriends"));
+
+        // The next start finds the Facebook session: the picture, and the friends' ids go to the server again.
+        Game.Start(keepPrefs: true);
+        Game.WaitFor(() => FBFriendManager.instance.FBFriendsList.Count == 1);
+        Assert.Equal(128, MultiPlayerManager.instance.userDP.width);
     }
 }

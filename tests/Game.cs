@@ -30,8 +30,8 @@ public static class Game
         PlayerPrefs.Reload();
         UnityEngine.Debug.Echo = false;
         Engine.Reset();
-        // A new process starts the scripts' static fields afresh, with the values they had before any game code ran.
-        initialStatics ??= typeof(CallBreakManager).Assembly.GetTypes()
+        // A new process starts the scripts' and the Facebook SDK's static fields afresh, with the values they had before any game code ran.
+        initialStatics ??= typeof(CallBreakManager).Assembly.GetTypes().Append(typeof(Facebook.Unity.FB))
             .SelectMany(t => t.GetFields(BindingFlags.Static | BindingFlags.Public | BindingFlags.NonPublic).Where(f => !f.IsLiteral && !f.IsInitOnly))
             .ToDictionary(f => f, f => f.GetValue(null));
         foreach (KeyValuePair<FieldInfo, object> field in initialStatics) field.Key.SetValue(null, field.Value);
@@ -46,11 +46,27 @@ public static class Game
     /// <summary>Starts the game server stand-in on a free loopback port and points Remote Config's server_url at it.</summary>
     public static WebApplication StartServer(double turnSeconds = 20, string facebookUser = "null", string androidVersion = "1.0", double waitSeconds = 0.2)
     {
-        WebApplication server = Program.Start(new Options { Port = 0, TurnSeconds = turnSeconds, WaitSeconds = waitSeconds, BotSeconds = 0.01, PauseSeconds = 0.05 });
+        serverOptions = new Options
+        {
+            Port = 0, TurnSeconds = turnSeconds, WaitSeconds = waitSeconds, BotSeconds = 0.01, PauseSeconds = 0.05,
+            AccountsFile = Path.Combine(Path.GetTempPath(), "cardgame-test-accounts.json"),
+        };
+        File.Delete(serverOptions.AccountsFile);
+        WebApplication server = Program.Start(serverOptions);
         Url = server.Urls.First().Replace("http", "ws") + "/";
         Settings(Url, facebookUser, androidVersion);
         online = true;
         return server;
+    }
+
+    static Options serverOptions;
+
+    /// <summary>Stops the server stand-in and starts it again on the same port and accounts file.</summary>
+    public static WebApplication RestartServer(WebApplication server)
+    {
+        server.StopAsync(new System.Threading.CancellationTokenSource(200).Token).Wait();
+        serverOptions.Port = new Uri(Url).Port;
+        return Program.Start(serverOptions);
     }
 
     public static string Url;

@@ -44,6 +44,18 @@ public class SignInTests : ServerTest
     }
 
     [Fact]
+    public void AGuestKeepsTheAccountAndCoinsWhenTheServerAndTheGameRestart()
+    {
+        SignedInAsGuest();
+        string name = MultiPlayerManager.userName;
+        server = Game.RestartServer(server);
+        Game.Start(keepPrefs: true);
+        Game.WaitFor(() => MultiPlayerManager.userName == name);
+        Assert.Equal(5500, MultiPlayerManager.instance.userCoin);
+        Assert.Null(Game.Find("LoginPanel"));
+    }
+
+    [Fact]
     public void TheDailyBonusIsCreditedOnceADay()
     {
         Connected();

@@ -1,15 +1,18 @@
-// Stand-in for the game's server, a program: it listens on 127.0.0.1 only, keeps accounts in memory
-// and plays the server's part plainly: guest and Facebook accounts with coins, a daily bonus, rewards,
-// coin packs and receipts, Facebook friends, rooms of four that bots fill, dealing, bids and plays with a
+// Stand-in for the game's server, a program: it listens on 127.0.0.1 only, keeps accounts in a JSON file
+// (--accounts, by default ~/.cardgame-accounts.json) and rooms in memory, and plays the server's part
+// plainly: guest and Facebook accounts with coins, a daily bonus, rewards, coin packs and receipts, Facebook friends, rooms of four that bots fill, dealing, bids and plays with a
 // time limit (it plays for a seat whose time runs out), tricks, five scored rounds and the winners' coins.
 // Messages are JSON text over a WebSocket, each with an "event" name (see MultiPlayerManager).
-//   dotnet run --project stubs/GameServer -- --port 7777 [--turn-seconds 20] [--wait-seconds 3] [--bot-seconds 1] [--pause-seconds 1.5]
+//   dotnet run --project stubs/GameServer -- --port 7777 [--accounts FILE] [--turn-seconds 20] [--wait-seconds 3] [--bot-seconds 1] [--pause-seconds 1.5]
 using System;
 using System.Collections.Generic;
+using System.IO;
 using System.Linq;
 using System.Net.WebSockets;
 using System.Text;
+using System.Text.Json;
 using System.Text.Json.Nodes;
+using System.Text.Json.Serialization;
 using System.Threading;
 using System.Threading.Channels;
 using System.Threading.Tasks;
@@ -23,12 +26,18 @@ public class Options
 {
     public int Port = 7777;
     public double TurnSeconds = 20, WaitSeconds = 3, BotSeconds = 1, PauseSeconds = 1.5;
+    public string AccountsFile = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.UserProfile), ".cardgame-accounts.json");
 
     public static Options Parse(string[] args)
     {
         var o = new Options();
         for (int i = 0; i + 1 < args.Length; i += 2)
         {
+            if (args[i] == "--accounts")
+            {
+                o.AccountsFile = args[i + 1];
+                continue;
+            }
             double v = double.Parse(args[i + 1], System.Globalization.CultureInfo.InvariantCulture);
             switch (args[i])
             {
@@ -84,7 +93,7 @@ public class Account
     public string Id, Name, LoginType, Token, FbId;
     public int Coins = 5000, Games, Wins, ValidatedCoins;
     public DateTime BonusDay;
-    public int Level => 1 + Wins / 3;
+    [JsonIgnore] public int Level => 1 + Wins / 3;
 }
 
 public class Client
@@ -144,7 +153,9 @@ public class GameServer
 
     readonly Options options;
     readonly object gate = new object();
-    readonly List<Account> accounts = new List<Account>();
+    static readonly JsonSerializerOptions AccountsJson = new JsonSerializerOptions { IncludeFields = true, WriteIndented = true };
+    readonly List<Account> accounts;
+    string savedAccounts;
     readonly List<Client> clients = new List<Client>();
     readonly List<Room> rooms = new List<Room>();
     readonly HashSet<string> usedTransactions = new HashSet<string>();
@@ -153,6 +164,8 @@ public class GameServer
     public GameServer(Options options)
     {
         this.options = options;
+        accounts = File.Exists(options.AccountsFile) ? JsonSerializer.Deserialize<List<Account>>(File.ReadAllText(options.AccountsFile), AccountsJson) : new List<Account>();
+        savedAccounts = JsonSerializer.Serialize(accounts, AccountsJson);
         Task.Run(async () =>
         {
             while (true)
@@ -186,7 +199,11 @@ public class GameServer
                 if (!result.EndOfMessage) continue;
                 JsonObject message = JsonNode.Parse(Encoding.UTF8.GetString(text.ToArray())).AsObject();
                 text.Clear();
-                lock (gate) Handle(client, message);
+                lock (gate)
+                {
+                    Handle(client, message);
+                    SaveAccounts();
+                }
             }
         }
         catch (WebSocketException) { }
@@ -266,6 +283,15 @@ public class GameServer
                 foreach (Seat other in client.Room.Humans.Where(s => s.Client != client)) other.Client.Send(chat.DeepClone().AsObject());
                 break;
         }
+    }
+
+    /// <summary>Writes the accounts to their file when one has changed.</summary>
+    void SaveAccounts()
+    {
+        string json = JsonSerializer.Serialize(accounts, AccountsJson);
+        if (json == savedAccounts) return;
+        File.WriteAllText(options.AccountsFile, json);
+        savedAccounts = json;
     }
 
     void SignIn(Client client, Account account)
@@ -596,6 +622,7 @@ public class GameServer
             });
         }
         Broadcast(room, Event("winners", "winners", winners));
+        SaveAccounts();
         foreach (Seat s in room.Humans.ToList())
         {
             SendCoins(s.Client);

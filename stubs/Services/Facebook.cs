@@ -1,6 +1,7 @@
 // Stand-in for the Facebook SDK (Facebook.Unity, Facebook.MiniJSON). The signed-in user is the one
 // that the stand-ins' settings file names under "facebook_user"; with none, a sign-in is cancelled.
-// Graph calls answer /me?fields=name,email, /me/friends and pictures (a blank texture).
+// Graph calls answer /me?fields=name,email, /me/friends and pictures (a blank texture). As the SDK keeps
+// its access token on the device, the sign-in is kept in PlayerPrefs, under a key of its own.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -37,14 +38,21 @@ namespace Facebook.Unity
         public static bool IsInitialized { get; private set; }
         public static bool IsLoggedIn { get; private set; }
         static JsonElement user;
+        const string TokenKey = "facebook_stand_in_access_token";
 
         public static void Init(InitDelegate onInitComplete = null)
         {
             IsInitialized = true;
+            user = StandIns.Settings.Section("facebook_user");
+            IsLoggedIn = PlayerPrefs.GetString(TokenKey) != string.Empty && user.ValueKind == JsonValueKind.Object;
             onInitComplete?.Invoke();
         }
         public static void ActivateApp() { }
-        public static void LogOut() => IsLoggedIn = false;
+        public static void LogOut()
+        {
+            IsLoggedIn = false;
+            PlayerPrefs.SetString(TokenKey, string.Empty);
+        }
 
         public static void LogInWithReadPermissions(IEnumerable<string> permissions, FacebookDelegate<ILoginResult> callback)
         {
@@ -56,6 +64,7 @@ namespace Facebook.Unity
             }
             IsLoggedIn = true;
             string id = user.GetProperty("id").GetString();
+            PlayerPrefs.SetString(TokenKey, "token-" + id);
             callback(new Result { RawResult = JsonSerializer.Serialize(new { access_token = "token-" + id, user_id = id }) });
         }
 
