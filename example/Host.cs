@@ -1,11 +1,12 @@
 // The start: plays the engine's part for the game's scripts. It builds scene 0, runs frames in real
-// time and takes typed commands, one a line: click PATH, show, pause, resume, quit.
+// time and takes typed commands, one a line: click PATH, show, pause, resume, push TITLE: BODY, quit.
 using System;
 using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Linq;
 using System.Text;
 using System.Threading;
+using Firebase.Messaging;
 using UnityEngine;
 using UnityEngine.EventSystems;
 using UnityEngine.UI;
@@ -67,9 +68,14 @@ public static class Host
                 Engine.Broadcast("OnApplicationFocus", true);
                 Engine.Broadcast("OnApplicationPause", false);
                 return "resumed";
+            case "push":
+                string[] push = words.Length < 2 ? new string[0] : words[1].Split(':', 2);
+                if (push.Length < 2) return "push TITLE: BODY";
+                FirebaseMessaging.Deliver(new FirebaseMessage { Notification = new FirebaseNotification { Title = push[0].Trim(), Body = push[1].Trim() } });
+                return "pushed";
             case "quit": return null;
             case "": return string.Empty;
-            default: return "commands: click PATH, show, pause, resume, quit";
+            default: return "commands: click PATH, show, pause, resume, push TITLE: BODY, quit";
         }
     }
 

@@ -237,6 +237,10 @@ public class MultiPlayerManager : MonoBehaviour
                 MainScreenScripts.instanse.showMessageBox((string)m["message"]);
                 break;
             case "inAppData":
+                // The packs are taken once; a later connection keeps the list that has the store's prices.
+                if (InAppManager.isInAppDataFetchedFromServer)
+                    break;
+                InAppManager.isInAppDataFetchedFromServer = true;
                 inAppData = m["packs"].Cast<JsonData>().Select(p => new InAppData((string)p["product_name"], (string)p["price"], (string)p["value"], (string)p["display"], (bool)p["best_offer"])).ToList();
                 InAppManager.instance.InitializePurchasing(inAppData);
                 break;

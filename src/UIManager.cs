@@ -384,7 +384,7 @@ public class UIManager : MonoBehaviour {
             // j stays 1, so child 2 holds the name and child 4 holds the points. i selects
             // ImagePlayer1..4 by rank.
             winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(j+1).gameObject.GetComponent<Text>().text = totalScore[playerCount].name;
-            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(j + 3).gameObject.GetComponent<Text>().text = totalScore[playerCount].totalPoints.ToString();
+            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(j + 3).gameObject.GetComponent<Text>().text = ((float)Math.Round(totalScore[playerCount].totalPoints, 1)).ToString();
                 
             // The top two ranks hide children 5 and 6.
             if(playerCount <= 1)

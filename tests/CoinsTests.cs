@@ -23,8 +23,9 @@ public class CoinsTests : ServerTest
         Game.Wait(2);
         Assert.Equal(5500, MultiPlayerManager.instance.userCoin);
 
-        // Only a test can pay: the receipt goes to the server, then the coins after the animation.
-        Store.Current.Pay("coins_pack_2");
+        // Only a test can pay, at the store and at the server: the receipt goes to the server, then the coins after the animation.
+        GameServer.MarkPaid("paid-1");
+        Store.Current.Pay("coins_pack_2", "paid-1");
         Game.WaitFor(() => Game.Find("AfterInApp") != null);
         Assert.Equal("6000", Game.TextOf("AfterInApp/Coin/Text"));
         Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 11500);
@@ -32,21 +33,39 @@ public class CoinsTests : ServerTest
     }
 
     [Fact]
-    public void AReplayedReceiptOrAnUnknownProductGetsNoCoins()
+    public void AReplayedOrMadeUpReceiptOrAnUnknownProductGetsNoCoins()
     {
         SignedInAsGuest();
         Assert.Equal(1, InAppManager.instance.BoughtCoin("no_such_pack"));
         Game.Click("MainScreen/BuyCoins");
         Game.Click("HorizontalView/Content/0");
-        Store.Current.Pay("coins_pack_1");
+        GameServer.MarkPaid("paid-2");
+        Store.Current.Pay("coins_pack_1", "paid-2");
         Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 6500);
         string receipt = Store.Current.products.WithID("coins_pack_1").receipt;
         MultiPlayerManager.instance.RequestRecieptValidation(receipt);
         Game.WaitFor(() => Game.Find("MessageBox/Message") != null);
         Assert.Equal("The purchase could not be verified.", Game.TextOf("MessageBox/Message"));
+        Game.Click("MessageBox/OK");
+        MultiPlayerManager.instance.RequestRecieptValidation("{\"Store\":\"StandIn\",\"TransactionID\":\"made-up\",\"ProductID\":\"coins_pack_3\"}");
+        Game.WaitFor(() => Game.Find("MessageBox/Message") != null);
         MultiPlayerManager.instance.InAppPurchaseAddCoin(6000);
         Game.Wait(1);
         Assert.Equal(6500, MultiPlayerManager.instance.userCoin);
+    }
+
+    [Fact]
+    public void TheShopOpensWithItsPricesAndClosesAfterTheGameReconnects()
+    {
+        SignedInAsGuest();
+        server = Game.RestartServer(server);
+        Game.WaitFor(() => !MultiPlayerManager.instance.isServerConnected);
+        Game.WaitFor(() => MultiPlayerManager.instance.isServerConnected);
+        Game.Click("MainScreen/BuyCoins");
+        Assert.Equal("$4.99", Game.TextOf("HorizontalView/Content/1/Button/Text"));
+        Game.Click("PurchaseCoinPanel/CloseButton");
+        Assert.Null(Game.Find("PurchaseCoinPanel"));
+        Assert.Empty(Engine.Errors);
     }
 
     [Fact]

@@ -115,10 +115,14 @@ public class OfflineGameTests
     }
 
     [Fact]
-    public void TheWinnerBoardSharesTheStoreLink()
+    public void TheWinnerBoardShowsEachTotalToOneDecimalAndSharesTheStoreLink()
     {
         StartOffline();
-        Game.PlayOfflineUntilWinnerBoard();
+        // Round points such as 3.2 and 1.1 add up with float error.
+        float[] totals = { 3.2f + 1.1f + 3.1f + 2.2f + 1.1f, 0.1f + 0.1f, -3 + 2.1f + 1.1f, -2.1f };
+        for (int i = 0; i < 4; i++) UIManager.instance.totalScore[i].totalPoints = totals[i];
+        UIManager.instance.winnerBoard();
+        Assert.Equal(new[] { "10.7", "0.2", "0.2", "-2.1" }, Enumerable.Range(1, 4).Select(i => Game.TextOf("WinnerPanel/ImagePlayer" + i + "/Points")));
         Game.Click("WinnerPanel/Share");
         Assert.Contains(UnityEngine.Debug.Lines, l => l.StartsWith("Share: https://play.google.com/"));
     }

@@ -132,8 +132,8 @@ public class SignInTests : ServerTest
     public void APushMessageIsLogged()
     {
         Game.Start();
-        FirebaseMessaging.Deliver(new FirebaseMessage { Notification = new FirebaseNotification { Title = "Bonus", Body = "Come back" }, From = "game" });
+        Assert.Equal("pushed", Host.Command("push Bonus: Come back today"));
         Assert.Contains("title: Bonus", UnityEngine.Debug.Lines);
-        Assert.Contains("body: Come back", UnityEngine.Debug.Lines);
+        Assert.Contains("body: Come back today", UnityEngine.Debug.Lines);
     }
 }

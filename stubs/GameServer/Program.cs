@@ -1,7 +1,9 @@
 // Stand-in for the game's server, a program: it listens on 127.0.0.1 only, keeps accounts in a JSON file
 // (--accounts, by default ~/.cardgame-accounts.json) and rooms in memory, and plays the server's part
-// plainly: guest and Facebook accounts with coins, a daily bonus, rewards, coin packs and receipts, Facebook friends, rooms of four that bots fill, dealing, bids and plays with a
-// time limit (it plays for a seat whose time runs out), tricks, five scored rounds and the winners' coins.
+// plainly: guest and Facebook accounts with coins, a daily bonus, rewards, coin packs, receipts (it can ask
+// no store, so it takes only a receipt whose transaction a test marked paid), Facebook friends, rooms of
+// four that bots fill, dealing, bids and plays with a time limit (it plays for a seat whose time runs
+// out), tricks, five scored rounds and the winners' coins.
 // Messages are JSON text over a WebSocket, each with an "event" name (see MultiPlayerManager).
 //   dotnet run --project stubs/GameServer -- --port 7777 [--accounts FILE] [--turn-seconds 20] [--wait-seconds 3] [--bot-seconds 1] [--pause-seconds 1.5]
 using System;
@@ -158,7 +160,7 @@ public class GameServer
     string savedAccounts;
     readonly List<Client> clients = new List<Client>();
     readonly List<Room> rooms = new List<Room>();
-    readonly HashSet<string> usedTransactions = new HashSet<string>();
+    static readonly HashSet<string> paidTransactions = new HashSet<string>();
     readonly Random random = new Random();
 
     public GameServer(Options options)
@@ -321,6 +323,12 @@ public class GameServer
         if (client.Account != null) client.Send(Coins(Event("coins"), client.Account));
     }
 
+    /// <summary>For a test only, the server's side of the store stand-in's Pay: this transaction was paid, once.</summary>
+    public static void MarkPaid(string transaction)
+    {
+        lock (paidTransactions) paidTransactions.Add(transaction);
+    }
+
     void ValidateReceipt(Client client, string receipt)
     {
         string product = null, transaction = null;
@@ -332,7 +340,9 @@ public class GameServer
         }
         catch (Exception) { }
         var pack = Packs.FirstOrDefault(p => p.name == product);
-        if (client.Account == null || pack.name == null || transaction == null || !usedTransactions.Add(transaction))
+        bool paid;
+        lock (paidTransactions) paid = transaction != null && paidTransactions.Remove(transaction);
+        if (client.Account == null || pack.name == null || !paid)
         {
             client.Send(Event("error", "message", "The purchase could not be verified."));
             return;

@@ -122,11 +122,11 @@ namespace UnityEngine.Purchasing
 
         public T GetExtension<T>() where T : IStoreExtension => default;
 
-        /// <summary>For a test only: the purchase of this product goes through, with a receipt.</summary>
-        public PurchaseProcessingResult Pay(string productId)
+        /// <summary>For a test only: the purchase of this product goes through, with a receipt for this transaction.</summary>
+        public PurchaseProcessingResult Pay(string productId, string transactionId)
         {
             Product product = products.WithID(productId);
-            product.receipt = JsonSerializer.Serialize(new { Store = "StandIn", TransactionID = Guid.NewGuid().ToString("N"), ProductID = productId });
+            product.receipt = JsonSerializer.Serialize(new { Store = "StandIn", TransactionID = transactionId, ProductID = productId });
             return listener.ProcessPurchase(new PurchaseEventArgs { purchasedProduct = product });
         }
     }
