@@ -52,7 +52,7 @@ public class FirebaseManager : MonoBehaviour
         instance = this;
         DontDestroyOnLoad(gameObject);
 
-        APP_VERSION_VALUE_LOCAL = Convert.ToDouble(Application.version);
+        APP_VERSION_VALUE_LOCAL = Convert.ToDouble(Application.version, System.Globalization.CultureInfo.InvariantCulture);
 
         // Picks the platform's version and note keys. The editor reads the Android keys.
         if (Application.platform == RuntimePlatform.Android)
@@ -193,7 +193,7 @@ public class FirebaseManager : MonoBehaviour
         // A zero cache expiry asks the server every time instead of reusing cached values; the
         // server can still throttle.
         System.Threading.Tasks.Task fetchTask = FirebaseRemoteConfig.FetchAsync(TimeSpan.Zero);
-        fetchTask.ContinueWith(FetchComplete);
+        fetchTask.ContinueWith(FetchComplete, TaskScheduler.FromCurrentSynchronizationContext());
     }
 
     void FetchComplete(Task fetchTask)

@@ -1,4 +1,5 @@
 using System;
+using System.Globalization;
 using System.Linq;
 using Firebase.Messaging;
 using UnityEngine;
@@ -120,12 +121,19 @@ public class SignInTests : ServerTest
     [Fact]
     public void ANewerVersionInRemoteConfigOpensTheUpdateNotice()
     {
-        Connected(androidVersion: "2.0");
-        Assert.Equal("Bug fixes", Game.TextOf("UpdateDialog/Note"));
-        Game.Click("UpdateDialog/Update");
-        Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.callbreak.card.game", UnityEngine.Debug.Lines);
-        Game.Click("UpdateDialog/Close");
-        Assert.Null(Game.Find("UpdateDialog"));
+        // On a device whose locale writes decimals with a comma, too.
+        CultureInfo culture = CultureInfo.CurrentCulture;
+        CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+        try
+        {
+            Connected(androidVersion: "2.0");
+            Assert.Equal("Bug fixes", Game.TextOf("UpdateDialog/Note"));
+            Game.Click("UpdateDialog/Update");
+            Assert.Contains("OpenURL https://play.google.com/store/apps/details?id=com.callbreak.card.game", UnityEngine.Debug.Lines);
+            Game.Click("UpdateDialog/Close");
+            Assert.Null(Game.Find("UpdateDialog"));
+        }
+        finally { CultureInfo.CurrentCulture = culture; }
     }
 
     [Fact]

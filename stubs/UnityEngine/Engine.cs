@@ -1,6 +1,6 @@
 // Stand-in for the Unity engine's player loop: the frame step (Start, Update, coroutines, Invoke),
-// scene loading through a registered builder, Instantiate's cloning, Destroy, and a main-thread task
-// scheduler so that continuations the scripts chain on tasks run inside a frame, as Unity code expects.
+// scene loading through a registered builder, Instantiate's cloning, Destroy, and the main thread's
+// synchronization context, whose posts run in the next frame, as Unity's does.
 using System;
 using System.Collections;
 using System.Collections.Concurrent;
@@ -8,7 +8,6 @@ using System.Collections.Generic;
 using System.Linq;
 using System.Reflection;
 using System.Threading;
-using System.Threading.Tasks;
 
 namespace UnityEngine
 {
@@ -27,7 +26,8 @@ namespace UnityEngine
         static readonly List<Coroutine> routines = new List<Coroutine>();
         static readonly List<(MonoBehaviour owner, string method, float at)> invokes = new List<(MonoBehaviour, string, float)>();
         static readonly Dictionary<int, (Action build, Action wire)> builders = new Dictionary<int, (Action, Action)>();
-        static readonly MainThreadScheduler scheduler = new MainThreadScheduler();
+        static readonly MainThreadContext context = new MainThreadContext();
+        static Thread mainThread;
         static int? pendingScene;
         static int frame;
         static bool building;
@@ -77,11 +77,22 @@ namespace UnityEngine
             for (float t = 0; t < seconds; t += frameLength) Step(frameLength);
         }
 
-        /// <summary>Runs code on the main thread's scheduler, as a click or a frame does.</summary>
+        /// <summary>Runs code on the main thread, as a click or a frame does: the calling thread is the main
+        /// thread, with Unity's synchronization context.</summary>
         public static void Run(Action action)
         {
-            var task = new Task(() => Guard(action));
-            task.RunSynchronously(scheduler);
+            mainThread = Thread.CurrentThread;
+            SynchronizationContext before = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(context);
+            try { Guard(action); }
+            finally { SynchronizationContext.SetSynchronizationContext(before); }
+        }
+
+        /// <summary>Unity's engine calls throw on any other thread than the main one.</summary>
+        internal static void MainThreadOnly(string call)
+        {
+            if (mainThread != null && Thread.CurrentThread != mainThread)
+                throw new UnityException(call + " can only be called from the main thread.");
         }
 
         static void Frame(float seconds)
@@ -94,7 +105,7 @@ namespace UnityEngine
             }
             Time.deltaTime = seconds * Time.timeScale;
             Time.time += Time.deltaTime;
-            scheduler.Drain();
+            context.Drain();
             List<MonoBehaviour> live = Behaviours().ToList();
             foreach (MonoBehaviour b in live.Where(b => !b.started))
             {
@@ -279,20 +290,13 @@ namespace UnityEngine
 
         internal static void AddInvoke(MonoBehaviour owner, string method, float delay) => invokes.Add((owner, method, Time.time + delay));
 
-        sealed class MainThreadScheduler : TaskScheduler
+        sealed class MainThreadContext : SynchronizationContext
         {
-            readonly ConcurrentQueue<Task> queue = new ConcurrentQueue<Task>();
-            Thread main;
-            protected override void QueueTask(Task task) => queue.Enqueue(task);
-            protected override bool TryExecuteTaskInline(Task task, bool taskWasPreviouslyQueued)
-            {
-                main ??= Thread.CurrentThread;
-                return Thread.CurrentThread == main && TryExecuteTask(task);
-            }
-            protected override IEnumerable<Task> GetScheduledTasks() => queue.ToArray();
+            readonly ConcurrentQueue<(SendOrPostCallback callback, object state)> queue = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback callback, object state) => queue.Enqueue((callback, state));
             public void Drain()
             {
-                while (queue.TryDequeue(out Task task)) TryExecuteTask(task);
+                while (queue.TryDequeue(out var post)) Guard(() => post.callback(post.state));
             }
         }
     }

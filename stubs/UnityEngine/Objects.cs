@@ -66,6 +66,7 @@ namespace UnityEngine
 
         public void SetActive(bool value)
         {
+            Engine.MainThreadOnly("SetActive");
             if (destroyed || active == value) return;
             bool was = activeInHierarchy;
             active = value;
@@ -171,6 +172,11 @@ namespace UnityEngine
             MethodInfo m = GetType().GetMethod(method, BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic, null, args.Select(a => a.GetType()).ToArray(), null);
             m?.Invoke(this, args);
         }
+    }
+
+    public class UnityException : Exception
+    {
+        public UnityException(string message) : base(message) { }
     }
 
     [AttributeUsage(AttributeTargets.Field)]
