@@ -59,14 +59,15 @@ public static class Host
             case "click": return words.Length < 2 ? "click what?" : Click(words[1]);
             case "show": return Show();
             case "pause":
+                // As on Android: the pause first, then the focus; on return the same order.
                 paused = true;
-                Engine.Broadcast("OnApplicationFocus", false);
                 Engine.Broadcast("OnApplicationPause", true);
+                Engine.Broadcast("OnApplicationFocus", false);
                 return "paused";
             case "resume":
                 paused = false;
-                Engine.Broadcast("OnApplicationFocus", true);
                 Engine.Broadcast("OnApplicationPause", false);
+                Engine.Broadcast("OnApplicationFocus", true);
                 return "resumed";
             case "push":
                 string[] push = words.Length < 2 ? new string[0] : words[1].Split(':', 2);

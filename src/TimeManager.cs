@@ -13,19 +13,20 @@ public class TimeManager : MonoBehaviour
     /// </summary>
     void OnApplicationPause(bool isGamePause)
     {
-        isPaused = isGamePause;
-
         if (isGamePause)
         {
+            isPaused = true;
             GoToMinimize();
         }
     }
 
     void OnApplicationFocus(bool isGameFocus)
     {
-        // isPaused is cleared when the pause ends, so focus changes without a pause are ignored.
+        // isPaused is cleared by the focus that follows the pause, whether the pause ends before or
+        // after it, so focus changes without a pause are ignored.
         if (isPaused && isGameFocus)
         {
+            isPaused = false;
             GoToMaximize();
         }
     }
