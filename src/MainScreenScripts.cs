@@ -503,6 +503,8 @@ public class MainScreenScripts : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("sound") == 1)
             CallBreakManager.instanse.fingerClickAudio.Play();
+        // One tap claims the bonus: the button takes no more during the animation.
+        DailyBonus.transform.Find("OK").GetComponent<Button>().interactable = false;
         StartCoroutine(StartCoinAnim(DailyBonus));
     }
 
@@ -676,6 +678,8 @@ public class MainScreenScripts : MonoBehaviour
 
     public void ClaimReward()
     {
+        // One tap claims the reward: the button takes no more during the animation.
+        watchVideoOk.transform.Find("OK").GetComponent<Button>().interactable = false;
         StartCoroutine(StartCoinAnimForAd(watchVideoOk));
     }
 

@@ -77,6 +77,7 @@ public class CoinsTests : ServerTest
         Game.Click("PurchaseCoinPanel/PlayVideoButton");
         Game.WaitFor(() => Game.Find("RewardPanel/OK") != null);
         Game.Click("RewardPanel/OK");
+        Host.Click("RewardPanel/OK");
         Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 5600);
         Assert.Null(Game.Find("RewardPanel"));
 

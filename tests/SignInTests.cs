@@ -64,6 +64,8 @@ public class SignInTests : ServerTest
         Game.WaitFor(() => Game.Find("DailyBonusPanel/OK") != null);
         Assert.Equal("500", Game.TextOf("DailyBonusPanel/Coin/Text"));
         Game.Click("DailyBonusPanel/OK");
+        // A second tap during the coin animation asks for nothing more.
+        Assert.EndsWith("does not take a click now", Host.Click("DailyBonusPanel/OK"));
         Game.WaitFor(() => MultiPlayerManager.instance.userCoin == 5500);
         Assert.Null(Game.Find("DailyBonusPanel"));
 
