@@ -294,12 +294,16 @@ public class AdmobManager : MonoBehaviour
 
     public void ShowBanner()
     {
+        // The banner is requested when it is first shown.
+        if (bannerView == null)
+            RequestBanner();
         bannerView.Show();
     }
 
     public void HideBanner()
     {
-        bannerView.Hide();
+        if (bannerView != null)
+            bannerView.Hide();
     }
 
     public void ShowInterstitial()

@@ -86,6 +86,10 @@ public class CoinsTests : ServerTest
         Game.Wait(2);
         Assert.Null(Game.Find("RewardPanel"));
         Assert.Equal(5600, MultiPlayerManager.instance.userCoin);
+
+        // The banner shows and hides when asked.
+        AdmobManager.instance.ShowBanner();
+        AdmobManager.instance.HideBanner();
     }
 
     [Fact]
