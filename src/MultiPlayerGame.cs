@@ -304,7 +304,8 @@ public class MultiPlayerGame : MonoBehaviour
         CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().hearts.Clear();
 
         // Here the card count comes from the server's cardsArray, which is already the remaining
-        // hand. So there is no "- 1", unlike the play paths.
+        // hand. So there is no "- 1", unlike the play paths, and totalCards is that count.
+        totalCards = MultiPlayerManager.instance.cardsArray.Count;
         int currentPos = 13 - MultiPlayerManager.instance.cardsArray.Count;
         float moveValue = -7f + (currentPos * 0.58f);
         movePlayerCards = new Vector3(moveValue, -3.4f, 12);

@@ -374,7 +374,6 @@ public class MultiPlayerManager : MonoBehaviour
         UIManager.instance.gameRound.text = "Round " + GAMEROUND + "/5";
         MainScreenScripts.instanse.waitingText.gameObject.SetActive(false);
         cardsArray = ReadCards(m["cards"]);
-        MultiPlayerGame.totalCards = cardsArray.Count;
         game.reAssigneCard();
         foreach (JsonData played in m["table"])
         {
