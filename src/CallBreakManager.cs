@@ -71,8 +71,8 @@ public class CallBreakManager : MonoBehaviour
             turnIndex = 0;
         }
         GameObject player = GameObject.Find("Player_" + bidIndex).transform.GetChild(0).gameObject;
-        // The deck moves to twice the bidder's position; a seat at (2, -3) sends it to (4, -6).
-        LeanTween.move(totalCards, player.transform.position + player.transform.position, 0.5f);
+        // The deck moves to the bidder's seat, where the dealing starts.
+        LeanTween.move(totalCards, player.transform.position, 0.5f);
         playersMovePoint();
 
         AnimateCardDistribution(player.transform.position);

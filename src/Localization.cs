@@ -45,8 +45,8 @@ public class LocalizationManager : MonoBehaviour
 
 			for (int i = 0; i < loadedData.items.Length; i++)
 			{
-				// Dictionary.Add throws on a duplicate key, which stops loading partway.
-				localizedText.Add(loadedData.items[i].key, loadedData.items[i].value);
+				// A key listed twice keeps its later value.
+				localizedText[loadedData.items[i].key] = loadedData.items[i].value;
 			}
 			Debug.Log("localizedText " + localizedText.Count);
 

@@ -199,6 +199,8 @@ public class UIManager : MonoBehaviour {
         {
 			Time.timeScale=0;
             scoreBoard();
+            // Past the last round, so no sixth hand is dealt below.
+            round += 1;
         }
         else {
 			AdmobManager.instance.ShowInterstitial();

@@ -318,8 +318,7 @@ public class UserManager : MonoBehaviour {
 
             string email;
 
-            // If the response has no email, user_email keeps its previous value and that value is
-            // sent.
+            // If the response has no email, an empty email is sent, not an earlier user's.
             if (Utilities.TryGetValue<string>(result.ResultDictionary, "email", out email) == true)
             {
                 Debug.Log("USER_EMAIL" + Utilities.TryGetValue<string>(result.ResultDictionary, "email", out email));
@@ -333,6 +332,7 @@ public class UserManager : MonoBehaviour {
                 string first_name;
                 Utilities.TryGetValue<string>(result.ResultDictionary, "name", out first_name).ToString();
                 user_name = first_name;
+                user_email = string.Empty;
                 MultiPlayerManager.instance.addFacebookUser(user_id, user_name, user_email);
             }
             
