@@ -13,7 +13,7 @@ public static class AbbrevationUtility {
         // Walks from the largest key down, so 2500000000 matches "B" (2.5B) before "M";
         // SortedDictionary keeps keys ascending.
         for (int i = abbrevations.Count - 1; i >= 0; i--) {
-            var pair = abbrevations.ElementAt<KeyValuePair<int, string>>(i);
+            var pair = abbrevations.ElementAt(i);
             // Abs lets negatives abbreviate too, e.g. -3400000 gives -3.4M.
             if (Mathf.Abs(number) >= pair.Key) {
                 return (Math.Round(number / pair.Key, 2)).ToString() + pair.Value;

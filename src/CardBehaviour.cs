@@ -48,7 +48,7 @@ public class CardBehaviour : MonoBehaviour
                 {
                     if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[(int)PlayerBehaviour.firstCard].Count > 0)
                     {
-                        if (this.gameObject.GetComponent<CardBehaviour>().currentCardType == PlayerBehaviour.firstCard)
+                        if (currentCardType == PlayerBehaviour.firstCard)
                         {
                             isCardClicked = true;
                         }
@@ -57,7 +57,7 @@ public class CardBehaviour : MonoBehaviour
                     {
                         if ((CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade][0].GetComponent<CardBehaviour>().currentCardValue > CallBreakManager.instanse.checkCardList[0].GetComponent<CardBehaviour>().currentCardValue))
                         {
-                            if (this.gameObject.GetComponent<CardBehaviour>().currentCardType == CardType.Spade)
+                            if (currentCardType == CardType.Spade)
                             {
                                 isCardClicked = true;
                             }
@@ -111,7 +111,7 @@ public class CardBehaviour : MonoBehaviour
         // of the trick.
         if (CallBreakManager.instanse.checkCardList.Count == 0)
         {
-            PlayerBehaviour.firstCard = this.gameObject.GetComponent<CardBehaviour>().currentCardType;
+            PlayerBehaviour.firstCard = currentCardType;
         }
 
         CallBreakManager.instanse.checkCardList.Add(this.gameObject);

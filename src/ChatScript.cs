@@ -75,7 +75,7 @@ public class ChatScript : MonoBehaviour
         // The label of the pressed button's child "Text" is what goes to the server and into the
         // bubble.
         MultiPlayerManager.instance.sendChat(
-            EventSystem.current.currentSelectedGameObject.transform.Find("Text").GetComponent<Text>().text.ToString());
+            EventSystem.current.currentSelectedGameObject.transform.Find("Text").GetComponent<Text>().text);
         closePanel();
         CallBreakManager.instanse.currentPlayers[0].transform.Find("Profile_Pannel").Find("Canvas").Find("ShowMessages").gameObject.GetComponent<RectTransform>().localScale = new Vector3(1, 0.5f, 1);
         CallBreakManager.instanse.currentPlayers[0].transform.Find("Profile_Pannel").Find("Canvas").Find("ShowMessages").Find("Text").GetComponent<Text>().text = EventSystem.current.currentSelectedGameObject.transform.Find("Text").GetComponent<Text>().text;

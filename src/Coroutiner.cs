@@ -14,7 +14,7 @@ public Coroutiner ()
 public static Coroutine StartCoroutine(IEnumerator iterationResult)
     {
     GameObject runner = new GameObject ("Coroutiner");
-    CoroutinerInstance slave = runner.AddComponent(typeof(CoroutinerInstance)) as CoroutinerInstance;
+    CoroutinerInstance slave = runner.AddComponent<CoroutinerInstance>();
     return slave.ProcessWork (iterationResult);
     }
 }

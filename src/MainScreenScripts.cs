@@ -95,7 +95,7 @@ public class MainScreenScripts : MonoBehaviour
         {
             // Both confirmation prefabs are wired the same way. Child 3 is Yes and child 4 is No,
             // so the prefab's child order must keep those positions.
-            GameObject confirmationPanel = (GameObject)Instantiate(Resources.Load("ConfirmationPanel")) as GameObject;
+            GameObject confirmationPanel = Instantiate(Resources.Load("ConfirmationPanel")) as GameObject;
             confirmationPanel.name = "ConfirmationPanel";
             confirmationPanel.transform.SetParent(resourcePanel.transform.parent, false);
             StackManager.instance.Push(confirmationPanel);
@@ -112,7 +112,7 @@ public class MainScreenScripts : MonoBehaviour
         }
         else
         {
-            GameObject confirmationPanel = (GameObject)Instantiate(Resources.Load("ConfirmationPanelQuit")) as GameObject;
+            GameObject confirmationPanel = Instantiate(Resources.Load("ConfirmationPanelQuit")) as GameObject;
             confirmationPanel.name = "ConfirmationPanelQuit";
             confirmationPanel.transform.SetParent(resourcePanel.transform.parent, false);
             StackManager.instance.Push(confirmationPanel);
@@ -316,7 +316,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("sound") == 1)
             CallBreakManager.instanse.fingerClickAudio.Play();
-        GameObject playerProfilePanel = (GameObject)Instantiate(Resources.Load("PlayerProfilePanel")) as GameObject;
+        GameObject playerProfilePanel = Instantiate(Resources.Load("PlayerProfilePanel")) as GameObject;
         playerProfilePanel.name = "PlayerProfilePanel";
         playerProfilePanel.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(playerProfilePanel);
@@ -340,7 +340,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("sound") == 1)
             CallBreakManager.instanse.fingerClickAudio.Play();
-        rPlayerProfile = (GameObject)Instantiate(Resources.Load("PlayerProfilePanel")) as GameObject;
+        rPlayerProfile = Instantiate(Resources.Load("PlayerProfilePanel")) as GameObject;
         rPlayerProfile.name = "PlayerProfilePanel";
         rPlayerProfile.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(rPlayerProfile);
@@ -384,7 +384,7 @@ public class MainScreenScripts : MonoBehaviour
     public void showMessageBox(string text)
     {
         ChatScript.instance.closePanel();
-        GameObject messageBox = (GameObject)Instantiate(Resources.Load("MessageBox")) as GameObject;
+        GameObject messageBox = Instantiate(Resources.Load("MessageBox")) as GameObject;
         messageBox.name = "MessageBox";
         messageBox.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(messageBox);
@@ -416,7 +416,7 @@ public class MainScreenScripts : MonoBehaviour
             if (StackManager.instance.Peek().name == "ProgressBar")
                 Destroy(StackManager.instance.Pop());
         }
-        GameObject progressBar = (GameObject)Instantiate(Resources.Load("ProgressBar")) as GameObject;
+        GameObject progressBar = Instantiate(Resources.Load("ProgressBar")) as GameObject;
         progressBar.name = "ProgressBar";
         progressBar.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(progressBar);
@@ -438,7 +438,7 @@ public class MainScreenScripts : MonoBehaviour
         // The top of the stack is popped unconditionally before the loading bar is pushed. This
         // runs from Start, so whatever sits on top at that point is destroyed.
         Destroy(StackManager.instance.Pop());
-        loadingProgress = (GameObject)Instantiate(Resources.Load("loadingProgressBar")) as GameObject;
+        loadingProgress = Instantiate(Resources.Load("loadingProgressBar")) as GameObject;
         loadingProgress.name = "loadingProgressBar";
         loadingProgress.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(loadingProgress);
@@ -461,7 +461,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("sound") == 1)
             CallBreakManager.instanse.fingerClickAudio.Play();
-        GameObject infoPanel = (GameObject)Instantiate(Resources.Load("TabelDataPanel")) as GameObject;
+        GameObject infoPanel = Instantiate(Resources.Load("TabelDataPanel")) as GameObject;
         infoPanel.name = "TabelDataPanel";
         infoPanel.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(infoPanel);
@@ -487,7 +487,7 @@ public class MainScreenScripts : MonoBehaviour
     public void dailyBonus()
     {
         // The panel is kept in DailyBonus so that dailyBonusOK can animate coins next to it.
-        DailyBonus = (GameObject)Instantiate(Resources.Load("DailyBonusPanel")) as GameObject;
+        DailyBonus = Instantiate(Resources.Load("DailyBonusPanel")) as GameObject;
         DailyBonus.name = "DailyBonusPanel";
         DailyBonus.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(DailyBonus);
@@ -517,7 +517,7 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = (GameObject)Instantiate(Resources.Load("Coin")) as GameObject;
+            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
             Coin1.transform.SetParent(Parent.transform.parent);
             Coin1.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
             Coin1.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
@@ -550,7 +550,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         if (PlayerPrefs.GetInt("sound") == 1)
             CallBreakManager.instanse.fingerClickAudio.Play();
-        watchVideo = (GameObject)Instantiate(Resources.Load("PurchaseCoinPanel")) as GameObject;
+        watchVideo = Instantiate(Resources.Load("PurchaseCoinPanel")) as GameObject;
         watchVideo.name = "PurchaseCoinPanel";
         watchVideo.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(watchVideo);
@@ -563,7 +563,7 @@ public class MainScreenScripts : MonoBehaviour
             // Product_2, and every later pack uses Product_3.
             if (j == 0)
             {
-                GameObject product = (GameObject)Instantiate(Resources.Load("PurchaseProducts/Product_1")) as GameObject;
+                GameObject product = Instantiate(Resources.Load("PurchaseProducts/Product_1")) as GameObject;
                 // purchaseProduct() reads this name back as the inAppData index, so it must stay
                 // the loop index.
                 product.name = j.ToString();
@@ -582,7 +582,7 @@ public class MainScreenScripts : MonoBehaviour
             }
             else if (j == 1)
             {
-                GameObject product = (GameObject)Instantiate(Resources.Load("PurchaseProducts/Product_2")) as GameObject;
+                GameObject product = Instantiate(Resources.Load("PurchaseProducts/Product_2")) as GameObject;
                 product.name = j.ToString();
                 product.transform.SetParent(watchVideo.transform.Find("HorizontalView/Content"));
                 product.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -599,7 +599,7 @@ public class MainScreenScripts : MonoBehaviour
             }
             else
             {
-                GameObject product = (GameObject)Instantiate(Resources.Load("PurchaseProducts/Product_3")) as GameObject;
+                GameObject product = Instantiate(Resources.Load("PurchaseProducts/Product_3")) as GameObject;
                 product.name = j.ToString();
                 product.transform.SetParent(watchVideo.transform.Find("HorizontalView/Content"));
                 product.transform.localScale = new Vector3(1f, 1f, 1f);
@@ -662,7 +662,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         Debug.Log("INSIDE REWARD USER====>");
 
-        watchVideoOk = (GameObject)Instantiate(Resources.Load("RewardPanel")) as GameObject;
+        watchVideoOk = Instantiate(Resources.Load("RewardPanel")) as GameObject;
         watchVideoOk.name = "RewardPanel";
         watchVideoOk.transform.SetParent(resourcePanel.transform.parent, false);
 
@@ -689,7 +689,7 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = (GameObject)Instantiate(Resources.Load("Coin")) as GameObject;
+            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
             // Here the coins sit inside the reward panel, so any still moving are destroyed with
             // it when it is popped.
             Coin1.transform.SetParent(Parent.transform);
@@ -714,7 +714,7 @@ public class MainScreenScripts : MonoBehaviour
     {
         // The panel is pushed before the animation starts, so the Pop at the end of the coroutine
         // removes it if nothing is pushed above it meanwhile.
-        GameObject Parent = (GameObject)Instantiate(Resources.Load("AfterInApp")) as GameObject;
+        GameObject Parent = Instantiate(Resources.Load("AfterInApp")) as GameObject;
         Parent.name = "AfterInApp";
         Parent.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(Parent);
@@ -729,7 +729,7 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = (GameObject)Instantiate(Resources.Load("Coin")) as GameObject;
+            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
             Coin1.transform.SetParent(Parent.transform);
             Coin1.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
             Coin1.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
@@ -744,14 +744,14 @@ public class MainScreenScripts : MonoBehaviour
 
     public void playingWithFBFriends()
     {
-        GameObject PlayWithFriendsPanel = (GameObject)Instantiate(Resources.Load("PlayWithFriends")) as GameObject;
+        GameObject PlayWithFriendsPanel = Instantiate(Resources.Load("PlayWithFriends")) as GameObject;
         PlayWithFriendsPanel.name = "PlayWithFriends";
         PlayWithFriendsPanel.transform.SetParent(resourcePanel.transform.parent, false);
         StackManager.instance.Push(PlayWithFriendsPanel);
 
         for (int i = 0; i < FBFriendManager.instance.FBFriendsList.Count; i++)
         {
-            GameObject fbFriend = (GameObject)Instantiate(Resources.Load("Player")) as GameObject;
+            GameObject fbFriend = Instantiate(Resources.Load("Player")) as GameObject;
             // The row is named by its list index. fbFriends() parses the Send button's parent name
             // back into this index, so the row name must stay a plain integer.
             fbFriend.name = i.ToString();

@@ -127,7 +127,7 @@ public class MultiPlayerGame : MonoBehaviour
         MainScreenScripts.instanse.rPlayerProfile.transform.Find("ImageProfilePanel/Name").gameObject.GetComponent<Text>().text = MultiPlayerManager.instance.roomPlayers[playerIndex].userName;
         MainScreenScripts.instanse.rPlayerProfile.transform.Find("ImageProfilePanel/Level").gameObject.GetComponent<Text>().text = "Level: " + MultiPlayerManager.instance.roomPlayers[playerIndex].userLevel;
         // The shown coin total has the room's entry coins subtracted.
-        MainScreenScripts.instanse.rPlayerProfile.transform.Find("ImageProfilePanel/Coin/Text").gameObject.GetComponent<Text>().text = string.Empty + AbbrevationUtility.AbbreviateNumber(MultiPlayerManager.instance.roomPlayers[playerIndex].userCoin - MultiPlayerManager.instance.ROOM_COIN);
+        MainScreenScripts.instanse.rPlayerProfile.transform.Find("ImageProfilePanel/Coin/Text").gameObject.GetComponent<Text>().text = AbbrevationUtility.AbbreviateNumber(MultiPlayerManager.instance.roomPlayers[playerIndex].userCoin - MultiPlayerManager.instance.ROOM_COIN);
         MainScreenScripts.instanse.rPlayerProfile.transform.Find("GamesPlayed/Text").gameObject.GetComponent<Text>().text = MultiPlayerManager.instance.roomPlayers[playerIndex].totalGamePlay.ToString();
         MainScreenScripts.instanse.rPlayerProfile.transform.Find("GamesWon/Text").gameObject.GetComponent<Text>().text = MultiPlayerManager.instance.roomPlayers[playerIndex].win.ToString();
     }
@@ -487,7 +487,7 @@ public class MultiPlayerGame : MonoBehaviour
             // The card jumps to the seat edge instantly, then slides in local space to the table,
             // so the throw seems to come from that player.
             LeanTween.move(cardObj, new Vector2(6.8f, 0), 0);
-            cardObj.gameObject.SetActive(true);
+            cardObj.SetActive(true);
             LeanTween.moveLocal(cardObj, new Vector2(8.9f, 1.3f), .3f);
             LeanTween.rotateZ(cardObj, 90, .3f);
             LeanTween.scale(cardObj, new Vector2(1f, 1.0f), .3f);
@@ -495,14 +495,14 @@ public class MultiPlayerGame : MonoBehaviour
         else if (turnIdIndex == 2)
         {
             LeanTween.move(cardObj, new Vector2(0f, 2.7f), 0);
-            cardObj.gameObject.SetActive(true);
+            cardObj.SetActive(true);
             LeanTween.moveLocal(cardObj, new Vector2(0, 6.7f), .3f);
             LeanTween.scale(cardObj, new Vector2(1f, 1f), .3f);
         }
         else if (turnIdIndex == 3)
         {
             LeanTween.move(cardObj, new Vector2(-6.8f, 0), 0);
-            cardObj.gameObject.SetActive(true);
+            cardObj.SetActive(true);
             LeanTween.moveLocal(cardObj, new Vector2(-8.9f, 1.3f), .3f);
             LeanTween.rotateZ(cardObj, 90, .3f);
             LeanTween.scale(cardObj, new Vector2(1f, 1f), .3f);

@@ -266,7 +266,7 @@ public class UserManager : MonoBehaviour {
         else if (!string.IsNullOrEmpty(result.RawResult))
         {
 
-             var dict = JsonMapper.ToObject(result.RawResult.ToString());
+             var dict = JsonMapper.ToObject(result.RawResult);
 
             // user_id must be stored before the name request, because HandlUserNameResult passes
             // it to addFacebookUser.
@@ -323,14 +323,14 @@ public class UserManager : MonoBehaviour {
             {
                 Debug.Log("USER_EMAIL" + Utilities.TryGetValue<string>(result.ResultDictionary, "email", out email));
                 string first_name;
-                Utilities.TryGetValue<string>(result.ResultDictionary, "name", out first_name).ToString();
+                Utilities.TryGetValue<string>(result.ResultDictionary, "name", out first_name);
                 user_name = first_name;
                 user_email = email;
                 MultiPlayerManager.instance.addFacebookUser(user_id, user_name, user_email);
             }
             else {
                 string first_name;
-                Utilities.TryGetValue<string>(result.ResultDictionary, "name", out first_name).ToString();
+                Utilities.TryGetValue<string>(result.ResultDictionary, "name", out first_name);
                 user_name = first_name;
                 user_email = string.Empty;
                 MultiPlayerManager.instance.addFacebookUser(user_id, user_name, user_email);

@@ -60,7 +60,6 @@ namespace UnityEngine
             Engine.scene.Add(this);
         }
 
-        public GameObject gameObject => this;
         public bool activeSelf => active;
         public bool activeInHierarchy => !destroyed && active && (transform.parent == null ? !isAsset : transform.parent.gameObject.activeInHierarchy);
 
