@@ -182,11 +182,7 @@ public class CallBreakManager : MonoBehaviour
         // Bidding starts at turnIndex; the coroutine then waits until isBidComplete is set
         // somewhere else.
         StartCoroutine(currentPlayers[turnIndex].GetComponent<PlayerBehaviour>().choosePlayerBid());
-        yield return new WaitUntil(() =>
-        {
-            bool trueValue = true;
-            return isBidComplete == trueValue;
-        });
+        yield return new WaitUntil(() => isBidComplete == true);
         // A computer seat leads its highest card after one second; otherwise the local player is
         // alerted and all their cards become clickable.
         if (turnIndex != 0 && isBidComplete)

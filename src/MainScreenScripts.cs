@@ -191,13 +191,11 @@ public class MainScreenScripts : MonoBehaviour
         // Only when all pass is a seat requested.
         if (!MultiPlayerManager.instance.isInternetConnected)
         {
-            string text = "Please check your Connection.";
-            showMessageBox(text);
+            showMessageBox("Please check your Connection.");
         }
         else if (!MultiPlayerManager.instance.isServerConnected)
         {
-            string text = "You are not connected with server.";
-            showMessageBox(text);
+            showMessageBox("You are not connected with server.");
         }
         else if (PlayerPrefs.GetInt("isLoginWith") == MultiPlayerManager.LOGOUT)
         {
@@ -205,8 +203,7 @@ public class MainScreenScripts : MonoBehaviour
         }
         else if (MultiPlayerManager.instance.userCoin <= 0)
         {
-            string text = "You don't have sufficient coin.";
-            showMessageBox(text);
+            showMessageBox("You don't have sufficient coin.");
         }
         else
         {
@@ -288,18 +285,15 @@ public class MainScreenScripts : MonoBehaviour
 
         if (!MultiPlayerManager.instance.isInternetConnected)
         {
-            string text = "Please check yor Connection.";
-            showMessageBox(text);
+            showMessageBox("Please check yor Connection.");
         }
         else if (!MultiPlayerManager.instance.isServerConnected)
         {
-            string text = "You are not connected with server.";
-            showMessageBox(text);
+            showMessageBox("You are not connected with server.");
         }
         else
         {
-            string text = "sign in...";
-            showProgressBar(text);
+            showProgressBar("sign in...");
             // A stored guest token is reused to fetch the same guest account. Without one, a new
             // guest user is created on the server.
             if (PlayerPrefs.GetString("authGuestToken") != string.Empty)

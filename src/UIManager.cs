@@ -369,7 +369,6 @@ public class UIManager : MonoBehaviour {
         winnerPanel.transform.GetChild(2).GetComponent<Button>().onClick.AddListener(() => { homeButton(); });
 
         int i = 1;
-        int j = 1;
 
         // The list is sorted ascending and then reversed, giving descending order. The sort is not
         // stable, so tied players may appear in either order. After this, an index means rank, not
@@ -383,10 +382,9 @@ public class UIManager : MonoBehaviour {
             Debug.Log("name "+ totalScore[playerCount].name);
             Debug.Log("totalPoints " + totalScore[playerCount].totalPoints.ToString());
 
-            // j stays 1, so child 2 holds the name and child 4 holds the points. i selects
-            // ImagePlayer1..4 by rank.
-            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(j+1).gameObject.GetComponent<Text>().text = totalScore[playerCount].name;
-            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(j + 3).gameObject.GetComponent<Text>().text = ((float)Math.Round(totalScore[playerCount].totalPoints, 1)).ToString();
+            // Child 2 holds the name and child 4 the points. i selects ImagePlayer1..4 by rank.
+            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(2).gameObject.GetComponent<Text>().text = totalScore[playerCount].name;
+            winnerPanel.transform.Find("ImagePlayer" + i.ToString()).transform.GetChild(4).gameObject.GetComponent<Text>().text = ((float)Math.Round(totalScore[playerCount].totalPoints, 1)).ToString();
                 
             // The top two ranks hide children 5 and 6.
             if(playerCount <= 1)

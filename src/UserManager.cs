@@ -204,18 +204,15 @@ public class UserManager : MonoBehaviour {
         // Login is only attempted when both the internet and the server report connected.
         if (!MultiPlayerManager.instance.isInternetConnected)
         {
-            string message = "Please check yor Connection.";
-            MainScreenScripts.instanse.showMessageBox(message);
+            MainScreenScripts.instanse.showMessageBox("Please check yor Connection.");
         }
         else if (!MultiPlayerManager.instance.isServerConnected)
         {
-            string message = "You are not connected with server.";
-            MainScreenScripts.instanse.showMessageBox(message);
+            MainScreenScripts.instanse.showMessageBox("You are not connected with server.");
         }
         else {
 
-            string progressBarText = "Sign in...";
-            MainScreenScripts.instanse.showProgressBar(progressBarText);
+            MainScreenScripts.instanse.showProgressBar("Sign in...");
 
             // The session is logged out first so every sign-in goes through a fresh login.
             FB.LogOut();
@@ -366,8 +363,7 @@ public class UserManager : MonoBehaviour {
         // must carry an "id".
         if (FB.IsInitialized && FB.IsLoggedIn)
         {
-            string PathQuery = "/me/friends";
-            FB.API(PathQuery, HttpMethod.GET, result => {
+            FB.API("/me/friends", HttpMethod.GET, result => {
 
                 var dictionary = (Dictionary<string, object>)Facebook.MiniJSON.Json.Deserialize(result.RawResult);
                 var friendsList = (List<object>)dictionary["data"];
