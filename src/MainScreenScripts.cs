@@ -74,8 +74,8 @@ public class MainScreenScripts : MonoBehaviour
         else
             backGroundAudio.Play();
 
-        // -1 is Unity's SleepTimeout.NeverSleep, so the screen stays awake while this scene runs.
-        Screen.sleepTimeout = -1;
+        // The screen stays awake while this scene runs.
+        Screen.sleepTimeout = SleepTimeout.NeverSleep;
         // The loading bar and the disabled Online button are shown only while the server is
         // unreachable and the login panel is not covering the screen.
         if (!MultiPlayerManager.instance.isServerConnected && !loginScreenPanel.activeSelf)

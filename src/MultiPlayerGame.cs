@@ -666,12 +666,12 @@ public class MultiPlayerGame : MonoBehaviour
                         CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().playerCard[i].GetComponent<BoxCollider2D>().enabled = false;
                     }
                 }
-                else if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[2].Count > 0)
+                else if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade].Count > 0)
                 {
                     // Only the first spade in the list is compared against the card currently
                     // winning the trick. If it beats that card, non-spades are locked so the
                     // player must trump. If it does not, every card stays playable.
-                    if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[2][0].
+                    if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade][0].
                         GetComponent<CardBehaviour>().currentCardValue > highestCard.GetComponent<CardBehaviour>().currentCardValue)
                     {
                         if (CallBreakManager.instanse.currentPlayers[0].GetComponent<PlayerBehaviour>().playerCard[i].

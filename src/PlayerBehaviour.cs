@@ -51,8 +51,8 @@ public class PlayerBehaviour : MonoBehaviour
         // Sorting also fills the four suit lists, so it must run before cardTypeList is built from
         // them.
         playerCard = SortCard(playerCard);
-        // cardTypeList is indexed by `(int)CardType` elsewhere and index 2 is read as spades, so
-        // this order (clubs, hearts, spades, diamonds) must match the enum's underlying values.
+        // cardTypeList is indexed by `(int)CardType` elsewhere, so this order (clubs, hearts,
+        // spades, diamonds) must match the enum's underlying values.
         cardTypeList.Add(clubs);
         cardTypeList.Add(hearts);
         cardTypeList.Add(spades);
@@ -227,7 +227,7 @@ public class PlayerBehaviour : MonoBehaviour
             while (true)
             {
                 cardPointer = Random.Range(0, CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().playerCard.Count());
-                if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[0].Count() == 0 && CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[1].Count() == 0 && CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[3].Count() == 0)
+                if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Club].Count() == 0 && CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Heart].Count() == 0 && CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Diamond].Count() == 0)
                 {
                     maxCards.Add(CallBreakManager.instanse.currentPlayers[CallBreakManager.turnIndex].GetComponent<PlayerBehaviour>().playerCard[cardPointer]);
                     break;
@@ -385,22 +385,22 @@ public class PlayerBehaviour : MonoBehaviour
                     }
                 }
             }
-            else if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2].Count() > 0)
+            else if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade].Count() > 0)
             {
-                if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2][0].GetComponent<CardBehaviour>().currentCardValue > CallBreakManager.instanse.checkCardList[0].GetComponent<CardBehaviour>().currentCardValue)
+                if (CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade][0].GetComponent<CardBehaviour>().currentCardValue > CallBreakManager.instanse.checkCardList[0].GetComponent<CardBehaviour>().currentCardValue)
                 {
-                    card = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2][0];
+                    card = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade][0];
                     CallBreakManager.instanse.checkCardList.Add(card);
                     card.SetActive(true);
-                    CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2].Remove(card);
+                    CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade].Remove(card);
                 }
                 else
                 {
-                    int tempCount = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2].Count();
-                    card = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2][tempCount - 1];
+                    int tempCount = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade].Count();
+                    card = CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade][tempCount - 1];
                     CallBreakManager.instanse.checkCardList.Add(card);
                     card.SetActive(true);
-                    CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[2].Remove(card);
+                    CallBreakManager.instanse.currentPlayers[playerIndex].GetComponent<PlayerBehaviour>().cardTypeList[(int)CardType.Spade].Remove(card);
                 }
             }
             else
