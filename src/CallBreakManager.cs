@@ -84,18 +84,18 @@ public class CallBreakManager : MonoBehaviour
         // at least 52 cards or Range gets an empty count.
         for (int i = 0; i < 13; i++)
         {
-            int valChange = turnIndex;
+            int seat = turnIndex;
             for (int j = 0; j < currentPlayers.Count; j++)
             {
                 index = UnityEngine.Random.Range(0, cardDeck.Count);
-                LeanTween.move(cardDeck[index], posRef[valChange], 0.1f).setEaseInOutBounce();
-                currentPlayers[valChange].GetComponent<PlayerBehaviour>().playerCard.Add(cardDeck[index]);
+                LeanTween.move(cardDeck[index], posRef[seat], 0.1f).setEaseInOutBounce();
+                currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard.Add(cardDeck[index]);
                 cardDeck.RemoveAt(index);
-                valChange++;
+                seat++;
                 // Seats wrap at a fixed 4, not at currentPlayers.Count.
-                if (valChange >= 4)
+                if (seat >= 4)
                 {
-                    valChange = 0;
+                    seat = 0;
                 }
             }
         }
@@ -110,14 +110,14 @@ public class CallBreakManager : MonoBehaviour
         // from the end of backCards.
         for (int i = 0; i < 13; i++)
         {
-            int temp = turnIndex;
+            int seat = turnIndex;
             for (int j = 0; j < currentPlayers.Count; j++)
             {
-                if (temp >= 4)
+                if (seat >= 4)
                 {
-                    temp = 0;
+                    seat = 0;
                 }
-                if (temp == 0)
+                if (seat == 0)
                 {
                     LeanTween.move(backCards[backCards.Count - 1], movePointP0, 0.5f).setEaseInBounce();
                     LeanTween.rotateZ(backCards[backCards.Count - 1], rotateP0, 0.5f);
@@ -133,7 +133,7 @@ public class CallBreakManager : MonoBehaviour
 
                     currentPlayers[0].GetComponent<PlayerBehaviour>().playerBackCard.Add(backCards[backCards.Count - 1]);
                 }
-                if (temp == 1)
+                if (seat == 1)
                 {
                     LeanTween.move(backCards[backCards.Count - 1], movePointP1, 0.5f).setEaseInBounce();
                     LeanTween.rotateZ(backCards[backCards.Count - 1], rotateP1, 0.5f);
@@ -145,7 +145,7 @@ public class CallBreakManager : MonoBehaviour
 
                     currentPlayers[1].GetComponent<PlayerBehaviour>().playerBackCard.Add(backCards[backCards.Count - 1]);
                 }
-                if (temp == 2)
+                if (seat == 2)
                 {
                     LeanTween.move(backCards[backCards.Count - 1], movePointP2, 0.5f).setEaseInBounce();
                     LeanTween.rotateZ(backCards[backCards.Count - 1], rotateP2, 0.5f);
@@ -157,7 +157,7 @@ public class CallBreakManager : MonoBehaviour
 
                     currentPlayers[2].GetComponent<PlayerBehaviour>().playerBackCard.Add(backCards[backCards.Count - 1]);
                 }
-                if (temp == 3)
+                if (seat == 3)
                 {
 
                     LeanTween.move(backCards[backCards.Count - 1], movePointP3, 0.5f).setEaseInBounce();
@@ -170,7 +170,7 @@ public class CallBreakManager : MonoBehaviour
                     currentPlayers[3].GetComponent<PlayerBehaviour>().playerBackCard.Add(backCards[backCards.Count - 1]);
                 }
                 backCards.RemoveAt(backCards.Count - 1);
-                temp++;
+                seat++;
                 yield return new WaitForSeconds(0.03f);
             }
         }

@@ -163,8 +163,7 @@ public class FirebaseManager : MonoBehaviour
 
     public void DisplayData()
     {
-        // Despite its name, this holds the remote version value.
-        double local_version = FirebaseRemoteConfig.GetValue(APP_VERSION_VALUE_SERVER).DoubleValue;
+        double server_version = FirebaseRemoteConfig.GetValue(APP_VERSION_VALUE_SERVER).DoubleValue;
         string server_update_note = FirebaseRemoteConfig.GetValue(APP_VERSION_NOTE_SERVER).StringValue;
 
         string server_url = FirebaseRemoteConfig.GetValue(SERVER_URL_REMOTE).StringValue;
@@ -179,7 +178,7 @@ public class FirebaseManager : MonoBehaviour
 
         // Strictly greater only: remote 1.6 against local 1.5 shows the dialog, while 1.5 against
         // 1.5 does not.
-        if (local_version > APP_VERSION_VALUE_LOCAL)
+        if (server_version > APP_VERSION_VALUE_LOCAL)
         {
             panelUpdateDialog.SetActive(true);
             text_updateNote.text = server_update_note;

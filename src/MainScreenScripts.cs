@@ -511,11 +511,11 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
-            Coin1.transform.SetParent(Parent.transform.parent);
-            Coin1.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
-            Coin1.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
-            LeanTween.move(Coin1.GetComponent<RectTransform>(), new Vector3(20f, -184f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
+            GameObject coin = Instantiate(Resources.Load("Coin")) as GameObject;
+            coin.transform.SetParent(Parent.transform.parent);
+            coin.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
+            coin.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+            LeanTween.move(coin.GetComponent<RectTransform>(), new Vector3(20f, -184f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
             yield return new WaitForSeconds(0.05f);
         }
         // The bonus is requested from the server only after the animation, and only then is the
@@ -528,17 +528,17 @@ public class MainScreenScripts : MonoBehaviour
     {
         // The clicked product button was named with its index into inAppData when the purchase
         // panel was built. int.Parse throws if that name is ever changed to anything non-numeric.
-        int productId = int.Parse(EventSystem.current.currentSelectedGameObject.name);
-        Debug.Log("productID " + productId);
+        int productIndex = int.Parse(EventSystem.current.currentSelectedGameObject.name);
+        Debug.Log("productID " + productIndex);
 
-        string productPrice = MultiPlayerManager.instance.inAppData[productId].productPrice;
+        string productPrice = MultiPlayerManager.instance.inAppData[productIndex].productPrice;
         Debug.Log("productPrice " + productPrice);
 
 
-        string productValue = MultiPlayerManager.instance.inAppData[productId].productValue;
+        string productValue = MultiPlayerManager.instance.inAppData[productIndex].productValue;
         Debug.Log("productValue " + productValue);
 
-        InAppManager.instance.BuyProductWithIndex(productId);
+        InAppManager.instance.BuyProductWithIndex(productIndex);
     }
     public void watchVideoPanel()
     {
@@ -683,13 +683,13 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
+            GameObject coin = Instantiate(Resources.Load("Coin")) as GameObject;
             // Here the coins sit inside the reward panel, so any still moving are destroyed with
             // it when it is popped.
-            Coin1.transform.SetParent(Parent.transform);
-            Coin1.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
-            Coin1.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
-            LeanTween.move(Coin1.GetComponent<RectTransform>(), new Vector3(20f, -184f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
+            coin.transform.SetParent(Parent.transform);
+            coin.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
+            coin.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+            LeanTween.move(coin.GetComponent<RectTransform>(), new Vector3(20f, -184f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
             yield return new WaitForSeconds(0.05f);
         }
         // The ad reward is credited only after all 26 coins have spawned.
@@ -723,11 +723,11 @@ public class MainScreenScripts : MonoBehaviour
         {
             if (PlayerPrefs.GetInt("sound") == 1)
                 coinCollectionSound.Play();
-            GameObject Coin1 = Instantiate(Resources.Load("Coin")) as GameObject;
-            Coin1.transform.SetParent(Parent.transform);
-            Coin1.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
-            Coin1.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
-            LeanTween.move(Coin1.GetComponent<RectTransform>(), new Vector3(25f, -190f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
+            GameObject coin = Instantiate(Resources.Load("Coin")) as GameObject;
+            coin.transform.SetParent(Parent.transform);
+            coin.GetComponent<RectTransform>().anchoredPosition3D = new Vector3(-52f, -20f, 0f);
+            coin.GetComponent<RectTransform>().localScale = new Vector3(1f, 1f, 1f);
+            LeanTween.move(coin.GetComponent<RectTransform>(), new Vector3(25f, -190f, 0f), 0.3f).setEaseOutCubic().setDestroyOnComplete(true);
             yield return new WaitForSeconds(0.05f);
         }
         // Bought coins are added only after the 26-coin animation, and the AfterInApp panel is
@@ -791,15 +791,15 @@ public class MainScreenScripts : MonoBehaviour
     {
         // The clicked Send button's parent is the friend row named by index. A non-numeric name
         // makes int.Parse throw.
-        int fbID = int.Parse(EventSystem.current.currentSelectedGameObject.transform.parent.name);
-        Debug.Log("fbID " + fbID);
+        int friendIndex = int.Parse(EventSystem.current.currentSelectedGameObject.transform.parent.name);
+        Debug.Log("fbID " + friendIndex);
 
-        string fbUrl = FBFriendManager.instance.FBFriendsList[fbID].fbUrl;
+        string fbUrl = FBFriendManager.instance.FBFriendsList[friendIndex].fbUrl;
         Debug.Log("fbUrl " + fbUrl);
 
 
         // The lookups here only write to the log.
-        bool isOnline = FBFriendManager.instance.FBFriendsList[fbID].isOnline;
+        bool isOnline = FBFriendManager.instance.FBFriendsList[friendIndex].isOnline;
         Debug.Log("isOnline " + isOnline);
     }
 

@@ -126,14 +126,14 @@ public class PlayerBehaviour : MonoBehaviour
     public IEnumerator choosePlayerBid()
     {
         playerIndex = CallBreakManager.turnIndex;
-        int temp = playerIndex;
+        int seat = playerIndex;
         for (int i = 0; i < CallBreakManager.instanse.currentPlayers.Count(); i++)
         {
 
-            CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerBidText.text = string.Empty;
+            CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerBidText.text = string.Empty;
 
             // The human's seat opens the bid panel and pauses the loop until OK is pressed.
-            if (temp == 0)
+            if (seat == 0)
             {
                 // Removes whatever panel sits on top of the UI stack so the bid panel replaces it.
                 Destroy(StackManager.instance.Pop());
@@ -160,31 +160,31 @@ public class PlayerBehaviour : MonoBehaviour
 
             // A bot bids one for each non-spade card above 12 and each spade above 24. For
             // example, two qualifying hearts and one qualifying spade give a bid of 3.
-            if (temp != 0)
+            if (seat != 0)
             {
-                for (int j = 0; j < CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerCard.Count(); j++)
+                for (int j = 0; j < CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard.Count(); j++)
                 {
-                    if (CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardValue > 12 && CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardType != CardType.Spade)
+                    if (CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardValue > 12 && CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardType != CardType.Spade)
                     {
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().chooseBid += 1;
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().chooseBid;
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().chooseBid += 1;
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().chooseBid;
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
                     }
-                    else if(CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardValue > 24&& CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardType == CardType.Spade)
+                    else if(CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardValue > 24&& CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerCard[j].GetComponent<CardBehaviour>().currentCardType == CardType.Spade)
                     {
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().chooseBid += 1;
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().chooseBid;
-                        CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().chooseBid += 1;
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().chooseBid;
+                        CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
                     }
                    
                 }
                 // Text still empty means no card qualified, so the bot bids the minimum of 1
                 // instead of 0.
-                if (CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerBidText.text == string.Empty)
+                if (CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerBidText.text == string.Empty)
                 {
-                    CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + 1;
-                    CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().chooseBid = 1;
-                    CallBreakManager.instanse.currentPlayers[temp].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
+                    CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerBidText.text = "0/" + 1;
+                    CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().chooseBid = 1;
+                    CallBreakManager.instanse.currentPlayers[seat].GetComponent<PlayerBehaviour>().playerName.gameObject.SetActive(true);
                 }
             }
             // Set on the fourth seat, before its pause, so play can start once every seat has bid.
@@ -192,11 +192,11 @@ public class PlayerBehaviour : MonoBehaviour
             {
                 CallBreakManager.isBidComplete = true;
             }
-            temp++;
+            seat++;
             yield return new WaitForSeconds(0.4f);
-            if (temp >= 4)
+            if (seat >= 4)
             {
-                temp = 0;
+                seat = 0;
 
             }
 
